@@ -306,6 +306,32 @@ namespace selsaRix
         }
 
         /// <summary>
+        /// The SCSI address of the Win32_DiskDrive instance whose DeviceID is disk.deviceID. The
+        /// arguments keep their values when no instance matches.
+        /// </summary>
+        public static void GetDiskControllerBus(DiskInfo disk, ref byte port, ref byte bus, ref byte targetId, ref byte lun)
+        {
+            using (var cls = new ManagementClass("Win32_DiskDrive"))
+            {
+                var instances = cls.GetInstances();
+
+                foreach (ManagementObject mo in instances)
+                {
+                    if (mo["DeviceID"] != null && mo["DeviceID"].ToString() == disk.deviceID)
+                    {
+                        Byte.TryParse(mo["SCSIPort"].ToString(), out port);
+                        Byte.TryParse(mo["SCSIBus"].ToString(), out bus);
+                        Byte.TryParse(mo["SCSITargetId"].ToString(), out targetId);
+                        Byte.TryParse(mo["SCSILogicalUnit"].ToString(), out lun);
+                    }
+                    mo.Dispose();
+                }
+                instances.Dispose();
+                cls.Dispose();
+            }
+        }
+
+        /// <summary>
         /// Logical disk DeviceID, such as "C:", to the DeviceID of its partition.
         /// </summary>
         public static string LogicalDiskToPartition(string searchkey)

@@ -835,16 +835,16 @@ namespace SmartRecoveryMain
         {
             switch (QuerySetting.GetRecoveryMode())
             {
-                case QuerySetting.MxsrRecoveryMode.MODE_DISABLED:
+                case QuerySetting.MxsrRecoveryMode.None:
                     radioButtonNone.Checked = true;
                     break;
-                case QuerySetting.MxsrRecoveryMode.MODE_PLUGAPMPVTC:
+                case QuerySetting.MxsrRecoveryMode.Auto:
                     radioButtonAuto.Checked = true;
                     break;
-                case QuerySetting.MxsrRecoveryMode.MODE_MANUAL:
+                case QuerySetting.MxsrRecoveryMode.Manual:
                     radioButtonManual.Checked = true;
                     break;
-                case QuerySetting.MxsrRecoveryMode.MODE_USBHOST:
+                case QuerySetting.MxsrRecoveryMode.Plugin:
                     radioButtonPlugin.Checked = true;
                     break;
             }
@@ -1038,13 +1038,13 @@ namespace SmartRecoveryMain
             {
                 // Save restore mode
                 if (radioButtonAuto.Checked)
-                    QuerySetting.SetRecoveryMode(QuerySetting.MxsrRecoveryMode.MODE_PLUGAPMPVTC);
+                    QuerySetting.SetRecoveryMode(QuerySetting.MxsrRecoveryMode.Auto);
                 else if (radioButtonManual.Checked)
-                    QuerySetting.SetRecoveryMode(QuerySetting.MxsrRecoveryMode.MODE_MANUAL);
+                    QuerySetting.SetRecoveryMode(QuerySetting.MxsrRecoveryMode.Manual);
                 else if (radioButtonPlugin.Checked)
-                    QuerySetting.SetRecoveryMode(QuerySetting.MxsrRecoveryMode.MODE_USBHOST);
+                    QuerySetting.SetRecoveryMode(QuerySetting.MxsrRecoveryMode.Plugin);
                 else if (radioButtonNone.Checked)
-                    QuerySetting.SetRecoveryMode(QuerySetting.MxsrRecoveryMode.MODE_DISABLED);
+                    QuerySetting.SetRecoveryMode(QuerySetting.MxsrRecoveryMode.None);
 
                 // Save recovery para
                 UInt32 uValue;
@@ -1091,7 +1091,7 @@ namespace SmartRecoveryMain
                         // Without a source device, the location is zeroed and this mode overrides
                         // the one set above.
                         QuerySetting.SetDisk(true, 0, 0, 0, 0);
-                        QuerySetting.SetRecoveryMode(QuerySetting.MxsrRecoveryMode.PLUGAPMPVTC_BEYOND_1ST_2ND);
+                        QuerySetting.SetRecoveryMode(QuerySetting.MxsrRecoveryMode.PluginDefaultPort);
                     }
                 }
 
@@ -1321,10 +1321,10 @@ namespace SmartRecoveryMain
                     comboBoxImageFolder.Items.Clear();
                     richTextBoxImageInfo.Clear();
                 }
-                else if (radioButtonPlugin.Checked || m_recoveryMode == QuerySetting.MxsrRecoveryMode.MODE_USBHOST ||
-                    m_recoveryMode == QuerySetting.MxsrRecoveryMode.MODE_DISABLED)
+                else if (radioButtonPlugin.Checked || m_recoveryMode == QuerySetting.MxsrRecoveryMode.Plugin ||
+                    m_recoveryMode == QuerySetting.MxsrRecoveryMode.None)
                     // Update disk list
-                    // MODE_DISABLED to MODE_USBHOST need to update
+                    // None to Plugin need to update
                     UpdateDiskList();
 
                 CheckMode();
@@ -1340,25 +1340,25 @@ namespace SmartRecoveryMain
             {
                 groupBoxAutoCond.Enabled = true;
                 groupSource.Enabled = true;
-                m_recoveryMode = QuerySetting.MxsrRecoveryMode.MODE_PLUGAPMPVTC;
+                m_recoveryMode = QuerySetting.MxsrRecoveryMode.Auto;
             }
             else if (radioButtonManual.Checked)
             {
                 groupBoxAutoCond.Enabled = false;
                 groupSource.Enabled = true;
-                m_recoveryMode = QuerySetting.MxsrRecoveryMode.MODE_MANUAL;
+                m_recoveryMode = QuerySetting.MxsrRecoveryMode.Manual;
             }
             else if (radioButtonPlugin.Checked)
             {
                 groupBoxAutoCond.Enabled = false;
                 groupSource.Enabled = true;
-                m_recoveryMode = QuerySetting.MxsrRecoveryMode.MODE_USBHOST;
+                m_recoveryMode = QuerySetting.MxsrRecoveryMode.Plugin;
             }
             else if (radioButtonNone.Checked)
             {
                 groupBoxAutoCond.Enabled = false;
                 groupSource.Enabled = false;
-                m_recoveryMode = QuerySetting.MxsrRecoveryMode.MODE_DISABLED;
+                m_recoveryMode = QuerySetting.MxsrRecoveryMode.None;
             }
         }
 

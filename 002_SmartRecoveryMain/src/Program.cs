@@ -32,6 +32,9 @@ namespace SmartRecoveryMain
                 // there and not in the launcher's directory.
                 System.IO.Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
 
+                Application.ThreadException += Application_ThreadException;
+                AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
+
                 if (args != null)
                 {
                     foreach (var s in args)
@@ -53,11 +56,11 @@ namespace SmartRecoveryMain
                 else
                     StringResource.InitResource(language);
 
-                // The firmware query must return noErr before any check or window. Every other
+                // The firmware query must return Success before any check or window. Every other
                 // code shows one error box and exits.
                 QuerySetting.MxsrErrorCode err = QuerySetting.QuerySelmeriaSmartRecoveryParameterFromBIOS();
 
-                if (err == QuerySetting.MxsrErrorCode.noErr)
+                if (err == QuerySetting.MxsrErrorCode.Success)
                 {
                     bool bStart = true;
                     int backupResult = 0;
@@ -176,7 +179,7 @@ namespace SmartRecoveryMain
                         Application.Run(new FormEntry(backupResult));
                     }
                 }
-                else if (err == QuerySetting.MxsrErrorCode.notSupport)
+                else if (err == QuerySetting.MxsrErrorCode.NotSupport)
                 {
                     string MsgTxtMxSrNotSupport = StringResource.GetString("MsgTxtMxSrNotSupport");
                     // A key missing from the loaded string table falls back to the embedded
@@ -187,7 +190,7 @@ namespace SmartRecoveryMain
 
                     MessageBox.Show(MsgTxtMxSrNotSupport, MsgCapError, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
-                else if (err == QuerySetting.MxsrErrorCode.cmosChecksumErr)
+                else if (err == QuerySetting.MxsrErrorCode.ChecksumError)
                 {
                     string MsgTxtCmosChecksumError = StringResource.GetString("MsgTxtCmosChecksumError");
                     if (MsgTxtCmosChecksumError == null) MsgTxtCmosChecksumError = Properties.Resources.MsgTxtCmosChecksumError;
@@ -196,7 +199,7 @@ namespace SmartRecoveryMain
 
                     MessageBox.Show(MsgTxtCmosChecksumError, MsgCapError, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
-                else if(err == QuerySetting.MxsrErrorCode.moduleInfoErr)
+                else if(err == QuerySetting.MxsrErrorCode.ParameterError)
                 {
                     string MsgTxtErrorReinstApp = StringResource.GetString("MsgTxtErrorReinstApp");
                     if (MsgTxtErrorReinstApp == null) MsgTxtErrorReinstApp = Properties.Resources.MsgTxtErrorReinstApp;
