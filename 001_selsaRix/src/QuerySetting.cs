@@ -29,14 +29,14 @@ namespace selsaRix
 
         public  const string  cloneZillaFileName = "ClonezillaFile.zip";
 
-        public const string imagePath = @"\home\partimag";       
+        public const string imagePath = "/home/partimag";       
         public const string defaultIniFile = @"comm.ini";
-        public const string paraFullPath = @"\home\partimag\comm.ini";
+        public const string paraFullPath = "/home/partimag/comm.ini";
         /// <summary>
         /// This path is relative, so it resolves against the process's current directory, not the
         /// executable's folder.
         /// </summary>
-        private const string biosSettingFile = @".\bioscmos.ini";
+        private const string biosSettingFile = "./bioscmos.ini";
 
         public const string sectionImageInfo = "ImageInfo";
         public const string sectionRestore = "Restore";
@@ -378,7 +378,7 @@ namespace selsaRix
             try
             {
                 // targetDisk is prefixed directly. For example, "D:" gives
-                // D:\home\partimag\comm.ini. The API return values are not checked, so false comes
+                // D:/home/partimag/comm.ini. The API return values are not checked, so false comes
                 // back only if an exception is thrown.
                 string fullPath = targetDisk + paraFullPath;
                 WritePrivateProfileString(sectionRestore, keyResult, para.result, fullPath);
@@ -494,8 +494,8 @@ namespace selsaRix
                 // Both paths are built from the incoming model and buildId before those fields are
                 // overwritten below, so the caller must fill them in first. For example, model "A"
                 // with buildId "1" gives A_1.ini and A_1.txt.
-                fullPathComm = targetDisk + imagePath + @"\" + para.model + "_" + para.buildId + ".ini";
-                fullPathText = targetDisk + imagePath + @"\" + para.model + "_" + para.buildId + ".txt";
+                fullPathComm = targetDisk + imagePath + "/" + para.model + "_" + para.buildId + ".ini";
+                fullPathText = targetDisk + imagePath + "/" + para.model + "_" + para.buildId + ".txt";
 
                 GetPrivateProfileString(sectionImageInfo, keyModelname, "", sb, sb.Capacity, fullPathComm);
                 para.model = sb.ToString();
@@ -540,7 +540,7 @@ namespace selsaRix
                 {
                     string fullPathText;
 
-                    fullPathText = targetDisk + imagePath + @"\" + para.model + "_" + para.buildId + ".txt";
+                    fullPathText = targetDisk + imagePath + "/" + para.model + "_" + para.buildId + ".txt";
 
 
                     File.WriteAllText(fullPathText, para.imageDescription);

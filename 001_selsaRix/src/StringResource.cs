@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Resources;
 using System.Text;
 
@@ -15,7 +16,7 @@ namespace selsaRix
         /// </summary>
         public static void InitResource(string cultureName)
         {
-            m_rm = ResourceManager.CreateFileBasedResourceManager(cultureName, Environment.CurrentDirectory + "\\LOC", null);
+            m_rm = ResourceManager.CreateFileBasedResourceManager(cultureName, Path.Combine(Environment.CurrentDirectory, "LOC"), null);
         }
 
         /// <summary>

@@ -516,7 +516,7 @@ namespace SmartRecoveryMain
 
                 // The existing folders under home\partimag are read so the new image folder name
                 // does not collide with one already there.
-                String partimgDir = dstDiskPath + "\\home\\partimag";
+                String partimgDir = dstDiskPath + "/home/partimag";
                 String[] aryTemp = Directory.GetDirectories(partimgDir);
                 String modelName = Util.GetModelName();
 
@@ -1129,7 +1129,7 @@ namespace SmartRecoveryMain
                         FormProcessBackup FormProcessBackup = new FormProcessBackup();
                         // The relative path resolves against the current working directory, not
                         // the program folder.
-                        FormProcessBackup.SetSourceFile(@".\ClonezillaFile.zip");
+                        FormProcessBackup.SetSourceFile("./ClonezillaFile.zip");
                         FormProcessBackup.SetPartinfo(dstPartInfo);
                         FormProcessBackup.SetDiskinfo(diskInfo);
                         // when extracting compeleted , return here

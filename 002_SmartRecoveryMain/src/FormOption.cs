@@ -122,7 +122,7 @@ namespace SmartRecoveryMain
 
             // The relative path resolves against the current working directory, not the
             // executable's folder.
-            String[] mrs = Directory.GetFiles(".\\LOC", "*.resources");
+            String[] mrs = Directory.GetFiles(Path.Combine(".", "LOC"), "*.resources");
 
             m_langList.Clear();
 
@@ -133,7 +133,7 @@ namespace SmartRecoveryMain
                 // listed.
                 foreach (CultureInfo ci in CultureInfo.GetCultures(CultureTypes.NeutralCultures))
                 {
-                    String str = String.Format(".\\LOC\\{0}.resources", ci.Name);
+                    String str = Path.Combine(".", "LOC", String.Format("{0}.resources", ci.Name));
 
                     if (str.ToLower() == mr.ToLower())
                     {

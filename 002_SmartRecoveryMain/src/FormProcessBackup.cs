@@ -31,8 +31,8 @@ namespace SmartRecoveryMain
         private ErrorCode errorCode = ErrorCode.Success;
 		private readonly string fmtFat32Program = "fat32format.exe";
 		private readonly string syslinuxProgram = "syslinux.exe";
-		private readonly string syslinuxFolder = "\\utils\\win32";
-		private string diskpartProgram = Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\diskpart.exe";
+		private readonly string syslinuxFolder = "/utils/win32";
+		private string diskpartProgram = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.System), "diskpart.exe");
 		private string targetPath;
 		private string sourceFile;
 		private DiskInfo m_diskinfo;
@@ -208,7 +208,7 @@ namespace SmartRecoveryMain
 
 			// Every diskpart script goes into this one file, which each step overwrites before
 			// running diskpart with /s.
-			String scriptFile = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\dskpart.txt";
+			String scriptFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "dskpart.txt");
 			String scriptContent = "";
 
 			// no partitions or removable interface: clean the whole disk and create one partition
@@ -350,7 +350,7 @@ namespace SmartRecoveryMain
 				zip.ExtractExistingFile = ExtractExistingFileAction.OverwriteSilently;
 				zip.ExtractProgress += new EventHandler<ExtractProgressEventArgs>(zip_ExtractProgress);
 
-				zip.ExtractAll(targetPath + "\\", ExtractExistingFileAction.OverwriteSilently);
+				zip.ExtractAll(targetPath + "/", ExtractExistingFileAction.OverwriteSilently);
 			}
 		}
 
@@ -415,7 +415,7 @@ namespace SmartRecoveryMain
 			}
 
 			//Procedure to make MBR
-			startInfo.FileName = targetPath + syslinuxFolder + "\\" + syslinuxProgram;
+			startInfo.FileName = targetPath + syslinuxFolder + "/" + syslinuxProgram;
 			startInfo.Arguments = "-m -a -f -i " + targetPath;
 			if(File.Exists(startInfo.FileName))
             {

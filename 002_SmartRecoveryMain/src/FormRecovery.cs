@@ -370,7 +370,7 @@ namespace SmartRecoveryMain
                 if ((comboBoxSource.Items.Count > 0) && (comboBoxImageFolder.Items.Count > 0))
                 {
                     string filePath = m_deviceNamesList.ElementAt(comboBoxSource.SelectedIndex) +
-                        @"\home\partimag\" + comboBoxImageFolder.Text;
+                        "/home/partimag/" + comboBoxImageFolder.Text;
 
                     // The controls stay disabled while the worker deletes.
                     // backgroundDeleteImage_RunWorkerCompleted re-enables them.
@@ -543,7 +543,7 @@ namespace SmartRecoveryMain
                 try
                 {
                     // search candidate image from USB, DVD, and CD
-                    string path = m_deviceNamesList.ElementAt(cb.SelectedIndex) + @"\home\partimag";
+                    string path = m_deviceNamesList.ElementAt(cb.SelectedIndex) + "/home/partimag";
                     // Images are folders under \home\partimag. A folder counts only if a sibling
                     // file named "<folder>.ini" exists.
                     string[] candidatePaths = Directory.GetDirectories(path);
@@ -557,7 +557,7 @@ namespace SmartRecoveryMain
                             // underscore. For example, "ABC_12_3" gives model "ABC" and build id
                             // "12_3". A name without an underscore, or with an empty part, is
                             // skipped.
-                            string imageName = candidatePath.Remove(0, (candidatePath.LastIndexOf('\\') + 1));
+                            string imageName = Path.GetFileName(candidatePath);
                             string strModel, strBuildId;
                             strModel = "";
                             strBuildId = "";
@@ -612,15 +612,15 @@ namespace SmartRecoveryMain
                     string checkModel = cb.Text.Remove(cb.Text.IndexOf('_'));
                     string checkBuildId = cb.Text.Remove(0, (cb.Text.IndexOf('_') + 1));
                     string imageFolderPath = m_deviceNamesList.ElementAt(comboBoxSource.SelectedIndex) +
-                        @"\home\partimag\" + comboBoxImageFolder.Text;
+                        "/home/partimag/" + comboBoxImageFolder.Text;
                     // Only the part of the clonezilla-img file before the first '.' is used as the
                     // creation text.
-                    string[] imageMethod = File.ReadAllText(imageFolderPath + @"\clonezilla-img").Split('.');
+                    string[] imageMethod = File.ReadAllText(imageFolderPath + "/clonezilla-img").Split('.');
                     string imageCreateTime = imageMethod[0] + Environment.NewLine;
                     string imageCreateField;
                     // A file named "disk" in the image folder marks a whole-disk image. Without
                     // it, the image is reported as by partition.
-                    if (File.Exists(imageFolderPath + @"\disk"))
+                    if (File.Exists(imageFolderPath + "/disk"))
                     {
                         imageCreateField = StringResource.GetString("CmmStrByDisk");
                         if (imageCreateField == null)
@@ -924,9 +924,8 @@ namespace SmartRecoveryMain
             {
                 // Delete parameter
                 // Delete partition images
-                string[] checkPath = e.Argument.ToString().Split('\\');
-                string parName = checkPath[checkPath.Length - 1];
-                string parPath = e.Argument.ToString().Remove(e.Argument.ToString().LastIndexOf('\\'));
+                string parName = Path.GetFileName(e.Argument.ToString());
+                string parPath = Path.GetDirectoryName(e.Argument.ToString());
                 string[] imageFiles = 
                     Directory.GetFiles(parPath, parName + ".*");
                 foreach (string imageFile in imageFiles)
