@@ -97,6 +97,10 @@ namespace SmartRecovery.Tests
             Directory.SetCurrentDirectory(Bin);
             foreach (var file in saved)
                 File.WriteAllBytes(Path.Combine(Bin, file.Key), file.Value);
+            if (saved.Count > 0 && Directory.Exists(Path.Combine(Bin, "D:")))
+                Directory.Delete(Path.Combine(Bin, "D:"), true);
+            if (saved.Count > 0)
+                File.Delete(Path.Combine(Bin, "bioscmos.ini"));
             if (saved.Count == 0)
                 Directory.Delete(Dir, true);
         }
