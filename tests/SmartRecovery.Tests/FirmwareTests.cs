@@ -105,7 +105,7 @@ namespace SmartRecovery.Tests
             }
         }
 
-        static byte WatchdogPort()
+        internal static byte WatchdogPort()
         {
             IntPtr buffer = Marshal.AllocHGlobal(1);
             MxGeneralIo.mxGetIoData(IntPtr.Zero, 0xB2, buffer, 1);

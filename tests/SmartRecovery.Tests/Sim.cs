@@ -113,6 +113,9 @@ namespace SmartRecovery.Tests
     static class Ui
     {
         public static readonly List<string> Messages = new List<string>();
+        /// <summary>What reached Application.ThreadException, which the program hands to its
+        /// own handler.</summary>
+        public static readonly List<Exception> Errors = new List<Exception>();
         static readonly Queue<DialogResult> answers = new Queue<DialogResult>();
 
         public static void Answer(params DialogResult[] results)
@@ -166,6 +169,9 @@ namespace SmartRecovery.Tests
                 }));
             };
             answers.Clear();
+            Errors.Clear();
+            System.Threading.ThreadExceptionEventHandler onError = (s, e) => Errors.Add(e.Exception);
+            Application.ThreadException += onError;
             timer.Start();
             try
             {
@@ -176,6 +182,7 @@ namespace SmartRecovery.Tests
                 timer.Stop();
                 timer.Dispose();
                 pump.Dispose();
+                Application.ThreadException -= onError;
             }
             if (timedOut)
                 throw new TimeoutException("the forms did not finish");
@@ -199,6 +206,11 @@ namespace SmartRecovery.Tests
         public static Form Open(string name)
         {
             return Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Name == name && f.Visible);
+        }
+
+        public static void Call(object form, string method)
+        {
+            form.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { form, EventArgs.Empty });
         }
 
         public static T Get<T>(object form, string field)
