@@ -1012,6 +1012,9 @@ namespace SmartRecoveryMain
 
             String message;
             String messageBoxCaption;
+            // The answers are kept in a local: setting the form's own DialogResult closes a modal
+            // form at once under Mono, before the settings below are saved.
+            DialogResult DialogResult;
 
             // The None mode skips the prompt and is treated as "No", so settings are saved without
             // restarting.
