@@ -414,8 +414,8 @@ namespace SmartRecoveryMain
 				System.Threading.Thread.Sleep(TimeDelay);
 			}
 
-			//Procedure to make MBR
-			startInfo.FileName = targetPath + syslinuxFolder + "/" + syslinuxProgram;
+			//Procedure to make MBR (a full path: Mono finds no program by a drive-relative one)
+			startInfo.FileName = Path.GetFullPath(targetPath + syslinuxFolder + "/" + syslinuxProgram);
 			startInfo.Arguments = "-m -a -f -i " + targetPath;
 			if(File.Exists(startInfo.FileName))
             {
