@@ -41,5 +41,29 @@ namespace SmartRecovery.Tests
                 Assert.False(entry.Visible);
             }
         }
+
+        [Theory]
+        [InlineData(0, null)]
+        [InlineData(1, "Image created successfully.")]
+        [InlineData(2, "Failed to create image. Please try again.")]
+        [InlineData(3, "Recovery operation completed successfully.")]
+        [InlineData(4, "Smart recovery failed. Please try again.")]
+        public void TheLastResultIsShownOnceAtStart(int result, string message)
+        {
+            using (new Sim())
+            {
+                FormEntry entry = new FormEntry(result);
+                Ui.Run(() => entry.ShowDialog(), CloseWhenShown(entry));
+
+                Assert.Equal(message == null ? new string[0] : new[] { message }, Ui.Messages);
+            }
+        }
+
+        static IEnumerable<object> CloseWhenShown(Form form)
+        {
+            while (!form.Visible)
+                yield return null;
+            form.Close();
+        }
     }
 }
