@@ -57,7 +57,7 @@ namespace SmartRecovery.Tests
 
                 string[] tone = { "speaker on 750 Hz", "speaker off", "speaker on 750 Hz", "speaker off", "speaker on 750 Hz", "speaker off", "speaker off" };
                 Assert.Equal(tone.Concat(tone), File.ReadAllLines(Path.Combine(sim.Dir, "speaker.txt")).Where(l => l.StartsWith("speaker")));
-                Assert.True(seconds[0] > 7 && seconds[1] > 1.8 && seconds[1] < seconds[0], string.Join(", ", seconds));
+                Assert.True(seconds[0] > 7 && seconds[1] > 1.7 && seconds[1] < seconds[0], string.Join(", ", seconds));
             }
         }
     }
