@@ -34,8 +34,7 @@ int mxSetIndexedIoData(void *handle, uint8_t indexAddr, uint8_t index, uint8_t d
     uint8_t cmos[256] = { 0 };
     FILE *f = fopen("cmos.bin", "rb");
     if (f) {
-        if (fread(cmos, 1, sizeof cmos, f) == 0)
-            cmos[0] = 0;
+        fread(cmos, 1, sizeof cmos, f);
         fclose(f);
     }
     cmos[index] = data;

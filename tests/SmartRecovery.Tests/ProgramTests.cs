@@ -53,9 +53,9 @@ namespace SmartRecovery.Tests
                 seen.AddRange(Ui.Messages);
                 sim["bioscmos.ini"] = "";
 
-                byte[] block = sim.Cmos(0xE8);
-                block[14] = 1;
-                System.IO.File.WriteAllBytes("cmos.bin", System.IO.File.ReadAllBytes("cmos.bin").Take(0xE8).Concat(block).Concat(new byte[256 - 0xE8 - 16]).ToArray());
+                byte[] cmos = System.IO.File.ReadAllBytes("cmos.bin");
+                cmos[0xE8 + 14] = 1;
+                System.IO.File.WriteAllBytes("cmos.bin", cmos);
                 Assert.Null(Main());
                 seen.AddRange(Ui.Messages);
 

@@ -31,11 +31,6 @@ namespace SmartRecovery.Tests
             sim["D:/home/partimag/SR-100_8.txt"] = "before the update";
         }
 
-        static IEnumerable<object> Wait(Func<bool> condition)
-        {
-            return Ui.Until(condition);
-        }
-
         /// <summary>Shows Recovery as the main window does, with the script run once it lists.</summary>
         static FormRecovery Show(Func<FormRecovery, IEnumerable<object>> script)
         {
@@ -45,7 +40,7 @@ namespace SmartRecovery.Tests
 
             IEnumerable<object> Listed()
             {
-                foreach (object step in Wait(() => Ui.Get<ComboBox>(recovery, "comboBoxSource").Items.Count > 0 || Ui.Get<RadioButton>(recovery, "radioButtonNone").Checked))
+                foreach (object step in Ui.Until(() => Ui.Get<ComboBox>(recovery, "comboBoxSource").Items.Count > 0 || Ui.Get<RadioButton>(recovery, "radioButtonNone").Checked))
                     yield return step;
                 foreach (object step in script(recovery))
                     yield return step;
@@ -118,7 +113,7 @@ namespace SmartRecovery.Tests
                     images.SelectedIndex = listed.IndexOf("SR-100_7");
                     Ui.Answer(DialogResult.Yes, DialogResult.OK);
                     Ui.Click(recovery, "buttonDelete");
-                    foreach (object step in Wait(() => Ui.Messages.Contains(Resources.MsgTxtDeleteImageComplete) && images.Items.Count == 1))
+                    foreach (object step in Ui.Until(() => Ui.Messages.Contains(Resources.MsgTxtDeleteImageComplete) && images.Items.Count == 1))
                         yield return step;
                     recovery.Close();
                 }
@@ -234,7 +229,7 @@ namespace SmartRecovery.Tests
             using (Sim sim = new Sim())
             {
                 QuerySetting.QuerySelmeriaSmartRecoveryParameterFromBIOS();
-                Show(recovery => Start(recovery).Concat(Wait(() => Ui.Messages.Count == 1)).Concat(Close(recovery)));
+                Show(recovery => Start(recovery).Concat(Ui.Until(() => Ui.Messages.Count == 1)).Concat(Close(recovery)));
                 Assert.Equal(Resources.MsgTxtNoRecoveryImage, Ui.Messages.First());
 
                 Show(recovery =>
