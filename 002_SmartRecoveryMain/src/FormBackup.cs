@@ -1156,6 +1156,9 @@ namespace SmartRecoveryMain
                             // Cancelling or failing the format exits the whole application, not
                             // just this dialog.
                             Application.Exit();
+                            // Under Mono, Application.Exit from a dialog ends only the dialog's loop and
+                            // leaves the main window's Application.Run waiting, so the process ends here.
+                            Environment.Exit(0);
                             return;
                         }
                     }

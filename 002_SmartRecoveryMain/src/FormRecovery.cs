@@ -1215,6 +1215,9 @@ namespace SmartRecoveryMain
                         }
                         Util.Shutdown();
                         Application.Exit();
+                        // Under Mono, Application.Exit from a dialog ends only the dialog's loop and
+                        // leaves the main window's Application.Run waiting, so the process ends here.
+                        Environment.Exit(0);
                     }
                 }
                 else if (DialogResult == System.Windows.Forms.DialogResult.No)

@@ -1,9 +1,11 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using selsaRix;
 using SmartRecoveryMain;
+using SmartRecoveryMain.Properties;
 using Xunit;
 
 namespace SmartRecovery.Tests
@@ -70,6 +72,34 @@ namespace SmartRecovery.Tests
                 Assert.Equal(DialogResult.Abort, Prepare(out volume));
                 Assert.Equal(new[] { "OutOfVolumeName" }, Ui.Messages);
             }
+        }
+
+        [Fact]
+        public void AFailedPrepareFromBackupEndsTheProgram()
+        {
+            using (Sim sim = new Sim(inBin: true))
+            {
+                Unallocated(sim);
+                for (char letter = 'D'; letter <= 'Z'; letter++)
+                    sim["machine.txt"] += "\nWin32_LogicalDisk\tDeviceID=" + letter + ":\tDriveType=3\tFileSystem=NTFS\tFreeSpace=1\tSize=1";
+                byte[] cmos = File.ReadAllBytes("cmos.bin");
+
+                string output = Child.Run(typeof(PrepareDestinationTests), nameof(BackupOntoTheUnallocatedDisk), "buttonBackup");
+
+                Assert.EndsWith(string.Join(Environment.NewLine, Resources.MsgTxtRequiredFormat, Resources.MsgTxtStartBackup, "OutOfVolumeName", ""), output);
+                Assert.Equal(cmos, File.ReadAllBytes("cmos.bin"));
+            }
+        }
+
+        /// <summary>In the Child: Backup, once it lists, onto the last destination, formatted.</summary>
+        static IEnumerable<object> BackupOntoTheUnallocatedDisk()
+        {
+            foreach (object step in Ui.Until(() => Ui.Open("FormBackup") != null && Ui.Get<ComboBox>(Ui.Open("FormBackup"), "comboBoxSource").Items.Count > 0))
+                yield return step;
+            ComboBox destination = Ui.Get<ComboBox>(Ui.Open("FormBackup"), "comboBoxDestination");
+            destination.SelectedIndex = destination.Items.Count - 1;
+            Ui.Answer(DialogResult.Yes, DialogResult.Yes);
+            Ui.Click(Ui.Open("FormBackup"), "buttonBackup");
         }
     }
 }

@@ -159,35 +159,34 @@ namespace SmartRecovery.Tests
         }
 
         [Fact]
-        public void ManualRecoveryWritesCmosAndCommIniAndRestarts()
+        public void ManualRecoveryWritesCmosAndCommIniRestartsAndEndsTheProgram()
         {
-            using (Sim sim = new Sim())
+            using (Sim sim = new Sim(inBin: true))
             {
                 Images(sim);
                 sim.Block(0xE8, (byte)'*', 3, 0, 0, 0, 1, 1, 1, 0, 0, 0, 0, 0);
-                QuerySetting.QuerySelmeriaSmartRecoveryParameterFromBIOS();
-                MxGeneralIo.mxSetIoData(IntPtr.Zero, 0xB2, 0, 1);
-                StringWriter stdout = new StringWriter();
-                TextWriter console = Console.Out;
-                Console.SetOut(stdout);
-                try
-                {
-                    Show(recovery => Start(recovery, DialogResult.Yes, DialogResult.OK));
-                }
-                finally
-                {
-                    Console.SetOut(console);
-                }
 
-                Assert.Equal(new[] { Resources.MsgTxtRecoveryNow, Resources.MsgTxtRestartRequired }, Ui.Messages);
+                string output = Child.Run(typeof(RecoveryTests), nameof(StartFromTheMainWindow), "buttonRecovery");
+
+                Assert.EndsWith(Resources.MsgTxtRecoveryNow + Environment.NewLine + Resources.MsgTxtRestartRequired + Environment.NewLine, output);
                 Assert.Equal(QuerySetting.MxsrErrorCode.Success, QuerySetting.QuerySelmeriaSmartRecoveryParameterFromBIOS());
                 Assert.Equal(new byte[] { 3 }.Concat(new byte[] { 0x00, 0x01, 0x0A, 0x01, 1 }), sim.Cmos(0xE8).Skip(1).Take(1).Concat(sim.Cmos(0xE8).Skip(8).Take(5)));
                 string comm = sim["D:/home/partimag/comm.ini"];
                 foreach (string line in new[] { "Mode=3", "Beep=1", "OS_BusDevFun=0", "OS_PortPartition=1", "Buildid=8", "Period=0" })
                     Assert.Contains(line, comm);
-                Assert.Equal(0x79, FirmwareTests.WatchdogPort());
-                Assert.Contains("Win32Shutdown: Flags=2", stdout.ToString());
+                Assert.Contains("port 0xB2 <- 0x79", output);
+                Assert.Contains("Win32Shutdown: Flags=2", output);
             }
+        }
+
+        /// <summary>In the Child: Recovery, once it lists, started with Yes and then OK on the
+        /// restart prompt.</summary>
+        static IEnumerable<object> StartFromTheMainWindow()
+        {
+            foreach (object step in Ui.Until(() => Ui.Open("FormRecovery") != null && Ui.Get<ComboBox>(Ui.Open("FormRecovery"), "comboBoxSource").Items.Count > 0))
+                yield return step;
+            foreach (object step in Start((FormRecovery)Ui.Open("FormRecovery"), DialogResult.Yes, DialogResult.OK))
+                yield return step;
         }
 
         static IEnumerable<object> Start(FormRecovery recovery, params DialogResult[] answers)
