@@ -34,6 +34,12 @@ namespace SmartRecovery.Tests
             }
         }
 
+        /// <summary>Steps that wait until the window is open and has listed its sources.</summary>
+        public static IEnumerable<object> Listed(string window)
+        {
+            return Ui.Until(() => Ui.Open(window) != null && Ui.Get<ComboBox>(Ui.Open(window), "comboBoxSource").Items.Count > 0);
+        }
+
         /// <summary>Runs the script on the machine of the test program's folder (Sim inBin) and
         /// waits for the program to end; returns what it printed, the message boxes last.</summary>
         public static string Run(Type test, string script, string button)

@@ -19,6 +19,12 @@ namespace SmartRecovery.Tests
                 .Replace("Model=USB Flash Disk\tPartitions=1", "Model=USB Flash Disk\tPartitions=0");
         }
 
+        static void EveryLetterTaken(Sim sim)
+        {
+            for (char letter = 'D'; letter <= 'Z'; letter++)
+                sim["machine.txt"] += "\nWin32_LogicalDisk\tDeviceID=" + letter + ":\tDriveType=3\tFileSystem=NTFS\tFreeSpace=1\tSize=1";
+        }
+
         /// <summary>FormProcessBackup as FormBackup sets it up for an unallocated disk.</summary>
         static DialogResult Prepare(out string volume)
         {
@@ -65,8 +71,7 @@ namespace SmartRecovery.Tests
             using (Sim sim = new Sim())
             {
                 Unallocated(sim);
-                for (char letter = 'D'; letter <= 'Z'; letter++)
-                    sim["machine.txt"] += "\nWin32_LogicalDisk\tDeviceID=" + letter + ":\tDriveType=3\tFileSystem=NTFS\tFreeSpace=1\tSize=1";
+                EveryLetterTaken(sim);
                 string volume;
 
                 Assert.Equal(DialogResult.Abort, Prepare(out volume));
@@ -80,8 +85,7 @@ namespace SmartRecovery.Tests
             using (Sim sim = new Sim(inBin: true))
             {
                 Unallocated(sim);
-                for (char letter = 'D'; letter <= 'Z'; letter++)
-                    sim["machine.txt"] += "\nWin32_LogicalDisk\tDeviceID=" + letter + ":\tDriveType=3\tFileSystem=NTFS\tFreeSpace=1\tSize=1";
+                EveryLetterTaken(sim);
                 byte[] cmos = File.ReadAllBytes("cmos.bin");
 
                 string output = Child.Run(typeof(PrepareDestinationTests), nameof(BackupOntoTheUnallocatedDisk), "buttonBackup");
@@ -94,7 +98,7 @@ namespace SmartRecovery.Tests
         /// <summary>In the Child: Backup, once it lists, onto the last destination, formatted.</summary>
         static IEnumerable<object> BackupOntoTheUnallocatedDisk()
         {
-            foreach (object step in Ui.Until(() => Ui.Open("FormBackup") != null && Ui.Get<ComboBox>(Ui.Open("FormBackup"), "comboBoxSource").Items.Count > 0))
+            foreach (object step in Child.Listed("FormBackup"))
                 yield return step;
             ComboBox destination = Ui.Get<ComboBox>(Ui.Open("FormBackup"), "comboBoxDestination");
             destination.SelectedIndex = destination.Items.Count - 1;

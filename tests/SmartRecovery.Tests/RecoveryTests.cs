@@ -183,7 +183,7 @@ namespace SmartRecovery.Tests
         /// restart prompt.</summary>
         static IEnumerable<object> StartFromTheMainWindow()
         {
-            foreach (object step in Ui.Until(() => Ui.Open("FormRecovery") != null && Ui.Get<ComboBox>(Ui.Open("FormRecovery"), "comboBoxSource").Items.Count > 0))
+            foreach (object step in Child.Listed("FormRecovery"))
                 yield return step;
             foreach (object step in Start((FormRecovery)Ui.Open("FormRecovery"), DialogResult.Yes, DialogResult.OK))
                 yield return step;
