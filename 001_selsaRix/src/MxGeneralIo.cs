@@ -29,7 +29,7 @@ namespace selsaRix
 
         /// <summary>
         /// Returns false without reopening when already open, so the first handle is kept until
-        /// Close.
+        /// Close. Also returns false, and stays closed, when the driver gives no handle.
         /// </summary>
         public static bool Open()
         {
@@ -37,6 +37,8 @@ namespace selsaRix
                 return false;
 
             m_hIo = mxGeneralIoOpen();
+            if (m_hIo == IntPtr.Zero)
+                return false;
             m_Init = true;
 
             return true;

@@ -215,11 +215,14 @@ namespace selsaRix
                         RegistryKey subKey = hklm.CreateSubKey("Wow6432Node");
                         RegistryKey subKey1 = subKey.CreateSubKey("Selmeria");
                         key = subKey1.CreateSubKey("SmartRecovery");
+                        subKey1.Close();
+                        subKey.Close();
                     }
                     else     //32 bit os
                     {
                         RegistryKey subKey = hklm.CreateSubKey("Selmeria");
                         key = subKey.CreateSubKey("SmartRecovery");
+                        subKey.Close();
                     }
                     if (key != null)
                     {
@@ -252,16 +255,16 @@ namespace selsaRix
             nowTime = selmeriaSrCmosData[Convert.ToUInt32(QuerySetting.SelmeriaSrCmos.bootSecond)];
             cmosSaveTime += ((nowTime >> 4) * 10) + (nowTime & 0xF);
 
-            // bootTime is the absolute gap between the current time of day and the CMOS time, so
-            // it is never negative. When the current time is earlier than the stored time, the gap
-            // is taken the other way round rather than wrapped past midnight.
-            if (now.TimeOfDay.TotalSeconds > cmosSaveTime)
+            // bootTime is the time from the CMOS time of day to now, so it is never negative.
+            // When the current time is earlier than the stored time, midnight has passed since
+            // the boot, and the gap is wrapped past it.
+            if (Convert.ToInt32(now.TimeOfDay.TotalSeconds) >= cmosSaveTime)
             {
                 bootTime = Convert.ToInt32(now.TimeOfDay.TotalSeconds) - cmosSaveTime;
             }
             else
             {
-                bootTime = cmosSaveTime - Convert.ToInt32(now.TimeOfDay.TotalSeconds);
+                bootTime = 24 * 3600 + Convert.ToInt32(now.TimeOfDay.TotalSeconds) - cmosSaveTime;
             }
 
             RegistryKey hklm = Registry.LocalMachine.OpenSubKey("Software", true);
@@ -273,11 +276,14 @@ namespace selsaRix
                     RegistryKey subKey = hklm.CreateSubKey("Wow6432Node");
                     RegistryKey subKey1 = subKey.CreateSubKey("Selmeria");
                     key = subKey1.CreateSubKey("SmartRecovery");
+                    subKey1.Close();
+                    subKey.Close();
                 }
                 else     //32 bit os
                 {
                     RegistryKey subKey = hklm.CreateSubKey("Selmeria");
                     key = subKey.CreateSubKey("SmartRecovery");
+                    subKey.Close();
                 }
                 if (key != null)
                 {
@@ -315,11 +321,14 @@ namespace selsaRix
                     RegistryKey subKey = hklm.CreateSubKey("Wow6432Node");
                     RegistryKey subKey1 = subKey.CreateSubKey("Selmeria");
                     key = subKey1.CreateSubKey("SmartRecovery");
+                    subKey1.Close();
+                    subKey.Close();
                 }
                 else     //32 bit os
                 {
                     RegistryKey subKey = hklm.CreateSubKey("Selmeria");
-                    key = hklm.CreateSubKey("SmartRecovery");
+                    key = subKey.CreateSubKey("SmartRecovery");
+                    subKey.Close();
                 }
                 if (key != null)
                 {
@@ -352,11 +361,14 @@ namespace selsaRix
                     RegistryKey subKey = hklm.CreateSubKey("Wow6432Node");
                     RegistryKey subKey1 = subKey.CreateSubKey("Selmeria");
                     key = subKey1.CreateSubKey("SmartRecovery");
+                    subKey1.Close();
+                    subKey.Close();
                 }
                 else     //32 bit os
                 {
                     RegistryKey subKey = hklm.CreateSubKey("Selmeria");
-                    key = hklm.CreateSubKey("SmartRecovery");
+                    key = subKey.CreateSubKey("SmartRecovery");
+                    subKey.Close();
                 }
                 if (key != null)
                 {

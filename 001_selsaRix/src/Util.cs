@@ -149,8 +149,10 @@ namespace selsaRix
                     diskInfo.interfaceType = mo["InterfaceType"].ToString();
                     diskInfo.model = mo["Model"].ToString();
                     UInt32.TryParse(mo["Partitions"].ToString(), out diskInfo.partitions);
-                    UInt64.TryParse(mo["Size"].ToString(), out diskInfo.size);
-                    diskInfo.signature = mo["Signature"].ToString();
+                    // A GPT disk has no Signature and a reader without media no Size: they read
+                    // as "" and 0.
+                    UInt64.TryParse(Convert.ToString(mo["Size"]), out diskInfo.size);
+                    diskInfo.signature = Convert.ToString(mo["Signature"]);
 
                     // AddLast stores a copy of the struct, so the next pass does not alter earlier
                     // entries.

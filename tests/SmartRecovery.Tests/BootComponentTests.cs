@@ -20,7 +20,7 @@ namespace SmartRecovery.Tests
 
                 QuerySetting.SetBootTime();
 
-                int expected = (int)Math.Abs(DateTime.Now.TimeOfDay.TotalSeconds - (12 * 3600 + 34 * 60 + 56));
+                int expected = (int)(DateTime.Now.TimeOfDay.TotalSeconds - (12 * 3600 + 34 * 60 + 56) + 24 * 3600) % (24 * 3600);
                 Assert.InRange(QuerySetting.GetBootTime(), expected - 2, expected + 2);
                 using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\Wow6432Node\Selmeria\SmartRecovery"))
                     Assert.Equal(QuerySetting.GetBootTime().ToString(), key.GetValue("BootTime"));

@@ -16,7 +16,8 @@ namespace SmartRecovery.Tests
                     "Win32_DiskPartition\tDeviceID=Disk #1, Partition #0\tIndex=0\tDiskIndex=1\tBootable=True\tBootPartition=False");
                 sim["machine.txt"] += "Win32_DiskPartition\tDeviceID=Disk #1, Partition #1\tIndex=1\tDiskIndex=1\tSize=x\n" +
                     "Win32_LogicalDisk\tDeviceID=E:\tDriveType=5\tFileSystem=CDFS\n" +
-                    "Win32_LogicalDisk\tDeviceID=F:\tDriveType=3\n";
+                    "Win32_LogicalDisk\tDeviceID=F:\tDriveType=3\n" +
+                    "Win32_DiskDrive\tDeviceID=\\\\.\\PHYSICALDRIVE2\tPNPDeviceID=X\tIndex=2\tInterfaceType=USB\tModel=Card Reader\tPartitions=0\n";
                 var disks = new LinkedList<DiskInfo>();
                 var parts = new LinkedList<PartitionInfo>();
                 var logical = new LinkedList<LogicalDiskInfo>();
@@ -25,8 +26,10 @@ namespace SmartRecovery.Tests
                 Util.GetPartitionInfo(ref parts);
                 Util.GetLogicalInfo(ref logical);
 
-                DiskInfo usb = disks.Last();
-                Assert.Equal(2, disks.Count);
+                DiskInfo usb = disks.ElementAt(1);
+                Assert.Equal(3, disks.Count);
+                Assert.Equal(0ul, disks.Last().size);
+                Assert.Equal("", disks.Last().signature);
                 Assert.Equal(@"\\.\PHYSICALDRIVE1", usb.deviceID);
                 Assert.Equal(1u, usb.index);
                 Assert.Equal("USB", usb.interfaceType);
