@@ -154,6 +154,7 @@ namespace SmartRecoveryMain
                 labelFolderName.Text = labelFolderName.Tag.ToString() + selsaRix.Util.GetModelName() + "_" + textBoxBuildId.Text;
 
             FormClosing += new FormClosingEventHandler(FormBackup_FormClosing);
+            toolTipBackup.OwnerDraw = true;
             toolTipBackup.Popup += new PopupEventHandler(toolTipBackup_Popup);
             toolTipBackup.Draw += new DrawToolTipEventHandler(toolTipBackup_Draw);
         }
@@ -188,10 +189,12 @@ namespace SmartRecoveryMain
         void toolTipBackup_Draw(object sender, DrawToolTipEventArgs e)
         {
             ToolTip theToolTip = (sender as ToolTip);
-            Font theFont = new Font("Arial", 11f);
-            e.DrawBackground();
-            e.DrawBorder();
-            e.Graphics.DrawString(theToolTip.GetToolTip(e.AssociatedControl), theFont, Brushes.Black, new PointF(2, 2));
+            using (Font theFont = new Font("Arial", 11f))
+            {
+                e.DrawBackground();
+                e.DrawBorder();
+                e.Graphics.DrawString(theToolTip.GetToolTip(e.AssociatedControl), theFont, Brushes.Black, new PointF(2, 2));
+            }
         }
 
         /// <summary>
@@ -203,7 +206,8 @@ namespace SmartRecoveryMain
             ToolTip theToolTip = (sender as ToolTip);
             Size size = new Size();
 
-            size = TextRenderer.MeasureText(theToolTip.GetToolTip(e.AssociatedControl), new Font("Arial", 11f));
+            using (Font theFont = new Font("Arial", 11f))
+                size = TextRenderer.MeasureText(theToolTip.GetToolTip(e.AssociatedControl), theFont);
             size.Width += 8;
             size.Height += 4;
             e.ToolTipSize = size;
@@ -647,6 +651,9 @@ namespace SmartRecoveryMain
             }
             catch
             {
+                // A rebuild that failed part way gives the controls back.
+                this.UseWaitCursor = false;
+                EnableControls(true);
             }
 
             tmpDiskInfo.Clear();
@@ -1165,6 +1172,8 @@ namespace SmartRecoveryMain
 
                     catch (Exception)
                     {
+                        EnableControls(true);
+                        backgroundDetectDisk.RunWorkerAsync();
                         return;
                     }
                 }

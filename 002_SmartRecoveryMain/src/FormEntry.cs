@@ -34,6 +34,7 @@ namespace SmartRecoveryMain
 
             // Popup sizes the tip and Draw paints it, both with Arial 11. If the font changes in
             // one handler, it must change in the other, or the text gets clipped.
+            toolTipMain.OwnerDraw = true;
             toolTipMain.Popup += toolTipMain_Popup;
             toolTipMain.Draw += toolTipMain_Draw; 
         }
@@ -42,12 +43,13 @@ namespace SmartRecoveryMain
         {
             ToolTip tt = sender as ToolTip;
 
-            Font f = new Font("Arial", 11);
+            using (Font f = new Font("Arial", 11))
+            {
+                e.DrawBackground();
+                e.DrawBorder();
 
-            e.DrawBackground();
-            e.DrawBorder();
-
-            e.Graphics.DrawString(tt.GetToolTip(e.AssociatedControl), f, Brushes.Black, new PointF(2, 2));
+                e.Graphics.DrawString(tt.GetToolTip(e.AssociatedControl), f, Brushes.Black, new PointF(2, 2));
+            }
         }
 
         void toolTipMain_Popup(object sender, PopupEventArgs e)
@@ -56,7 +58,8 @@ namespace SmartRecoveryMain
 
             Size size = new Size();
 
-            size = TextRenderer.MeasureText(tt.GetToolTip(e.AssociatedControl), new Font("Arial", 11));
+            using (Font f = new Font("Arial", 11))
+                size = TextRenderer.MeasureText(tt.GetToolTip(e.AssociatedControl), f);
 
             // Margin around the text, which Draw places at (2, 2). Text measuring 100x18 gives a
             // 108x22 tip.

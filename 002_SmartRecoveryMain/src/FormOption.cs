@@ -54,6 +54,7 @@ namespace SmartRecoveryMain
             tmp = StringResource.GetString("FormOptionComboBoxLanguageTip");
             if (tmp != null) toolTipOption.SetToolTip(comboBoxLanguage, tmp);
 
+            toolTipOption.OwnerDraw = true;
             toolTipOption.Popup += toolTipOption_Popup;
             toolTipOption.Draw += toolTipOption_Draw; 
         }
@@ -62,12 +63,13 @@ namespace SmartRecoveryMain
         {
             ToolTip tt = sender as ToolTip;
 
-            Font f = new Font("Arial", 11);
+            using (Font f = new Font("Arial", 11))
+            {
+                e.DrawBackground();
+                e.DrawBorder();
 
-            e.DrawBackground();
-            e.DrawBorder();
-
-            e.Graphics.DrawString(tt.GetToolTip(e.AssociatedControl), f, Brushes.Black, new PointF(2, 2));
+                e.Graphics.DrawString(tt.GetToolTip(e.AssociatedControl), f, Brushes.Black, new PointF(2, 2));
+            }
         }
 
         void toolTipOption_Popup(object sender, PopupEventArgs e)
@@ -76,7 +78,8 @@ namespace SmartRecoveryMain
 
             Size size = new Size();
 
-            size = TextRenderer.MeasureText(tt.GetToolTip(e.AssociatedControl), new Font("Arial", 11));
+            using (Font f = new Font("Arial", 11))
+                size = TextRenderer.MeasureText(tt.GetToolTip(e.AssociatedControl), f);
 
             size.Width += 8;
             size.Height += 4;

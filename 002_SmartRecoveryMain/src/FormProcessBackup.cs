@@ -163,7 +163,8 @@ namespace SmartRecoveryMain
 
 		/// <summary>
 		/// Waits up to `wait` milliseconds and kills the process on timeout. Exit codes are not
-		/// checked, so a failed tool is only detected by later steps.
+		/// checked, so a tool that ran and failed is only detected by later steps; one that could
+		/// not be started ends the preparation.
 		/// </summary>
 		private void CreateProcess(ProcessStartInfo startInfo, int wait)
 		{
@@ -183,6 +184,8 @@ namespace SmartRecoveryMain
 				catch
 				{
 					MessageBox.Show("ERR");
+					// The step failed: the worker stops and RunWorkerCompleted reports it.
+					throw;
 				}
 			}
 		}
@@ -424,6 +427,7 @@ namespace SmartRecoveryMain
             else
             {
 				MessageBox.Show("Command not find");
+				errorCode = ErrorCode.NoFile;
             }
 		}
 
@@ -452,11 +456,11 @@ namespace SmartRecoveryMain
 
 		void background_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
-			// Only the diskpart and letter stage sets errorCode. Exceptions thrown during
-			// extraction reach e.Error, which is not checked, so they end with DialogResult.OK.
-			if (errorCode != ErrorCode.Success)
+			// The diskpart and letter stage and a missing boot tool set errorCode. Exceptions
+			// thrown by the worker, such as a missing or broken archive, reach e.Error.
+			if (e.Error != null || errorCode != ErrorCode.Success)
 			{
-				string msg = errorCode.ToString();
+				string msg = e.Error != null ? e.Error.Message : errorCode.ToString();
 				String tstr = StringResource.GetString("MsgCapError");
 				if (null == tstr) tstr = Properties.Resources.MsgCapError;
 				MessageBox.Show(msg, tstr, MessageBoxButtons.OK, MessageBoxIcon.Error);

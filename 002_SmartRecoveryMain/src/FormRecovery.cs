@@ -394,18 +394,20 @@ namespace SmartRecoveryMain
         void toolTipRecovery_Draw(object sender, DrawToolTipEventArgs e)
         {
             ToolTip s = sender as ToolTip;
-            Font f = new Font("Arial", 11);
-            e.DrawBackground();
-            e.DrawBorder();
-            e.Graphics.DrawString(s.GetToolTip(e.AssociatedControl), f, Brushes.Black, new PointF(2F, 2F));
+            using (Font f = new Font("Arial", 11))
+            {
+                e.DrawBackground();
+                e.DrawBorder();
+                e.Graphics.DrawString(s.GetToolTip(e.AssociatedControl), f, Brushes.Black, new PointF(2F, 2F));
+            }
 
         }
 
         Size GetToolTipSize(string tip)
         {
             Size sz = new Size();
-            Font f = new Font("Arial", 11);
-            sz = TextRenderer.MeasureText(tip, f);
+            using (Font f = new Font("Arial", 11))
+                sz = TextRenderer.MeasureText(tip, f);
             return sz;
         }
 
@@ -614,8 +616,9 @@ namespace SmartRecoveryMain
                     string imageFolderPath = m_deviceNamesList.ElementAt(comboBoxSource.SelectedIndex) +
                         "/home/partimag/" + comboBoxImageFolder.Text;
                     // Only the part of the clonezilla-img file before the first '.' is used as the
-                    // creation text.
-                    string[] imageMethod = File.ReadAllText(imageFolderPath + "/clonezilla-img").Split('.');
+                    // creation text; an image without the file shows none.
+                    string imageCreateFile = imageFolderPath + "/clonezilla-img";
+                    string[] imageMethod = (File.Exists(imageCreateFile) ? File.ReadAllText(imageCreateFile) : "").Split('.');
                     string imageCreateTime = imageMethod[0] + Environment.NewLine;
                     string imageCreateField;
                     // A file named "disk" in the image folder marks a whole-disk image. Without
@@ -634,7 +637,8 @@ namespace SmartRecoveryMain
                     }
                     // The text up to and including "at " is removed, so only what follows it is
                     // shown as the creation time.
-                    imageCreateTime = imageCreateTime.Remove(0, imageCreateTime.IndexOf("at")+3);
+                    if (imageCreateTime.IndexOf("at") >= 0)
+                        imageCreateTime = imageCreateTime.Remove(0, imageCreateTime.IndexOf("at")+3);
                     // The image size is the sum of all file lengths in the folder tree, including
                     // subfolders.
                     long imageSize = new DirectoryInfo(imageFolderPath).GetFiles("*.*", SearchOption.AllDirectories).
@@ -938,7 +942,8 @@ namespace SmartRecoveryMain
             }
             catch
             {
-                ;
+                // RunWorkerCompleted reports it.
+                throw;
             }        
         }
 
@@ -951,6 +956,9 @@ namespace SmartRecoveryMain
             message = StringResource.GetString("MsgTxtDeleteImageComplete");
             if (message == null)
                 message = SmartRecoveryMain.Properties.Resources.MsgTxtDeleteImageComplete;
+            // A failed delete shows its error instead.
+            if (e.Error != null)
+                message = e.Error.Message;
 
             MessageBox.Show(message, messageBoxCaption, MessageBoxButtons.OK);
             groupBoxAutoCond.Enabled = true;
@@ -1184,10 +1192,12 @@ namespace SmartRecoveryMain
 
                 if (radioButtonAuto.Checked)
                 {
-                    // Auto mode signals a named global event and shows no restart prompt.
-                    // OpenExisting throws if the event has not been created.
-                    EventWaitHandle recoveryEvent = EventWaitHandle.OpenExisting("Global\\SelmeriaSmartRecoveryEvent");
-                    recoveryEvent.Set();
+                    // Auto mode signals a named global event and shows no restart prompt. The
+                    // event exists only while the service runs; without it nothing is signalled.
+                    EventWaitHandle recoveryEvent;
+                    if (EventWaitHandle.TryOpenExisting("Global\\SelmeriaSmartRecoveryEvent", out recoveryEvent))
+                        using (recoveryEvent)
+                            recoveryEvent.Set();
                 }
                 else if (DialogResult == System.Windows.Forms.DialogResult.Yes)
                 {
@@ -1271,6 +1281,8 @@ namespace SmartRecoveryMain
             }
             catch
             {
+                // A rebuild that failed part way takes the wait cursor back.
+                UseWaitCursor = false;
             }
 
             testDiskInfo.Clear();
@@ -1440,8 +1452,8 @@ namespace SmartRecoveryMain
                                     else
                                     {
                                         // A partition qualifies only if it is bootable and its
-                                        // logical disk is FAT or FAT32. Each match appends one
-                                        // entry to both index lists.
+                                        // logical disk is FAT or FAT32. The first match of a disk
+                                        // appends one entry to both index lists.
                                         if (!val1.Value.bootable)
                                         {
                                             // clear logicalDisk, can't boot from the disk
@@ -1462,8 +1474,11 @@ namespace SmartRecoveryMain
                                                     if (logicalInfo.fileSystem == "FAT32" || logicalInfo.fileSystem == "FAT")
                                                     {
                                                         testlist.AddLast(logicalDisk);
-                                                        m_devicePartIndexList.AddLast (val1.Index);
-                                                        m_deviceDiskIndexList.AddLast(val.Index);
+                                                        if (testlist.Count == 1)
+                                                        {
+                                                            m_devicePartIndexList.AddLast (val1.Index);
+                                                            m_deviceDiskIndexList.AddLast(val.Index);
+                                                        }
                                                         break;
                                                     }
                                                 }
@@ -1476,7 +1491,7 @@ namespace SmartRecoveryMain
                         }
 
                         // All qualifying drive letters of one disk are joined with spaces into a
-                        // single combo entry and device name.
+                        // single combo entry; the first one is the device name.
                         string s = "";
                         foreach (string ss in testlist)
                         {
@@ -1489,7 +1504,7 @@ namespace SmartRecoveryMain
                         if (s != "")
                         {
                             comboBoxSource.Items.Add(String.Format("{0} ({1})", s, val.Value.model));
-                            m_deviceNamesList.AddLast(s);
+                            m_deviceNamesList.AddLast(testlist.First());
                         }
                     }
                     else
@@ -1538,6 +1553,8 @@ namespace SmartRecoveryMain
             }
             else
             {
+                // A beep that ended by itself left the event set; cleared, a later stop waits.
+                backgroundPlayBeepResetEvent.Reset();
                 backgroundPlayBeep.RunWorkerAsync();
             }
         }

@@ -80,6 +80,21 @@ namespace SmartRecovery.Tests
         }
 
         [Fact]
+        public void ABrokenPayloadAborts()
+        {
+            using (Sim sim = new Sim())
+            {
+                Unallocated(sim);
+                sim["ClonezillaFile.zip"] = "not a zip";
+                string volume;
+
+                Assert.Equal(DialogResult.Abort, Prepare(out volume));
+                Assert.Single(Ui.Messages);
+                Assert.False(File.Exists("D:/ldlinux.sys"));
+            }
+        }
+
+        [Fact]
         public void AFailedPrepareFromBackupEndsTheProgram()
         {
             using (Sim sim = new Sim(inBin: true))

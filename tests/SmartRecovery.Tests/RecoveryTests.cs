@@ -98,9 +98,11 @@ namespace SmartRecovery.Tests
             using (Sim sim = new Sim())
             {
                 Images(sim);
+                sim["D:/home/partimag/SR-100_6.ini"] = "[ImageInfo]\nModelName=SR-100\nBuildid=6\n";
+                sim["D:/home/partimag/SR-100_6/sda1.img"] = "x";
                 QuerySetting.QuerySelmeriaSmartRecoveryParameterFromBIOS();
                 var listed = new List<string>();
-                string selected = null, details = null;
+                string selected = null, details = null, noCreationFile = null;
 
                 Show(recovery => Script(recovery));
 
@@ -110,18 +112,21 @@ namespace SmartRecovery.Tests
                     listed = images.Items.Cast<string>().ToList();
                     selected = images.Text;
                     details = Ui.Get<RichTextBox>(recovery, "richTextBoxImageInfo").Text;
+                    images.SelectedIndex = listed.IndexOf("SR-100_6");
+                    noCreationFile = Ui.Get<RichTextBox>(recovery, "richTextBoxImageInfo").Text;
                     images.SelectedIndex = listed.IndexOf("SR-100_7");
                     Ui.Answer(DialogResult.Yes, DialogResult.OK);
                     Ui.Click(recovery, "buttonDelete");
-                    foreach (object step in Ui.Until(() => Ui.Messages.Contains(Resources.MsgTxtDeleteImageComplete) && images.Items.Count == 1))
+                    foreach (object step in Ui.Until(() => Ui.Messages.Contains(Resources.MsgTxtDeleteImageComplete) && images.Items.Count == listed.Count - 1))
                         yield return step;
                     recovery.Close();
                 }
 
-                Assert.Equal(new[] { "SR-100_7", "SR-100_8" }, listed.OrderBy(i => i));
+                Assert.Equal(new[] { "SR-100_6", "SR-100_7", "SR-100_8" }, listed.OrderBy(i => i));
                 Assert.Equal("SR-100_8", selected);
                 Assert.Equal("Model nameSR-100\nImage ID8\nImage checksumcSR-100_8\nImage created2026-12-01 10:00:00 UTC\n" +
                     "Image creation methodBackup by disk\nImage size2.02 KB\nImage description\nbefore the update", details.Replace(Environment.NewLine, "\n"));
+                Assert.Contains("Image ID6\nImage checksum\nImage created\nImage creation methodBackup by partition\n", noCreationFile.Replace(Environment.NewLine, "\n"));
                 Assert.False(Directory.Exists("D:/home/partimag/SR-100_7"));
                 Assert.False(File.Exists("D:/home/partimag/SR-100_7.ini"));
                 Assert.True(File.Exists("D:/home/partimag/SR-100_8.ini"));
@@ -200,19 +205,21 @@ namespace SmartRecovery.Tests
         public void AutoRecoverySignalsTheService()
         {
             using (Sim sim = new Sim())
-            using (EventWaitHandle service = new EventWaitHandle(false, EventResetMode.ManualReset, "Global\\SelmeriaSmartRecoveryEvent"))
             {
                 Images(sim);
                 QuerySetting.QuerySelmeriaSmartRecoveryParameterFromBIOS();
+                // Without the service running the settings are saved all the same and the window closes.
+                Show(recovery => AutoWithBootFailCount(recovery, "5"));
+                Assert.Empty(Ui.Errors);
+                QuerySetting.QuerySelmeriaSmartRecoveryParameterFromBIOS();
+                Assert.Equal(5u, QuerySetting.GetBootFailCount());
 
-                Show(recovery =>
+                using (EventWaitHandle service = new EventWaitHandle(false, EventResetMode.ManualReset, "Global\\SelmeriaSmartRecoveryEvent"))
                 {
-                    Ui.Get<RadioButton>(recovery, "radioButtonAuto").Checked = true;
-                    Ui.Get<TextBox>(recovery, "textBoxBootFailCount").Text = "4";
-                    return Start(recovery, DialogResult.Yes);
-                });
+                    Show(recovery => AutoWithBootFailCount(recovery, "4"));
+                    Assert.True(service.WaitOne(0));
+                }
 
-                Assert.True(service.WaitOne(0));
                 // Closing, Mono validates the empty period box too.
                 Assert.Equal(new[] { Resources.MsgTxtRecoveryNow, "Value must be between 1 and 2000." }, Ui.Messages);
                 QuerySetting.QuerySelmeriaSmartRecoveryParameterFromBIOS();
@@ -220,6 +227,13 @@ namespace SmartRecovery.Tests
                 Assert.Equal(4u, QuerySetting.GetBootFailCount());
                 Assert.Contains("Mode=2", sim["D:/home/partimag/comm.ini"]);
             }
+        }
+
+        static IEnumerable<object> AutoWithBootFailCount(FormRecovery recovery, string count)
+        {
+            Ui.Get<RadioButton>(recovery, "radioButtonAuto").Checked = true;
+            Ui.Get<TextBox>(recovery, "textBoxBootFailCount").Text = count;
+            return Start(recovery, DialogResult.Yes);
         }
 
         [Fact]

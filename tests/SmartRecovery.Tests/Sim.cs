@@ -143,12 +143,13 @@ namespace SmartRecovery.Tests
                     box.DialogResult = answers.Count > 0 ? answers.Dequeue() : DialogResult.OK;
                     return;
                 }
-                if (DateTime.Now > end)
+                if (DateTime.Now > end && !timedOut)
                 {
                     steps = null;
                     timedOut = true;
+                    // From the message loop, so that a box the closing shows is answered.
                     foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
-                        form.Close();
+                        pump.BeginInvoke((Action)form.Close);
                 }
                 if (busy || steps == null)
                     return;
