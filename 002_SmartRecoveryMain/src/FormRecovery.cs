@@ -577,9 +577,9 @@ namespace SmartRecoveryMain
                                     // matched
                                     comboBoxImageFolder.Items.Add(imageName);
                                     // The image whose build id matches the stored restore
-                                    // parameter is preselected. If none matches, the first image
-                                    // is selected below.
-                                    if ((strBuildId.ToUpper() == m_restorePara.buildId.ToUpper()) &&
+                                    // parameter is preselected. If none matches, or none is
+                                    // stored (no comm.ini), the first image is selected below.
+                                    if ((strBuildId.ToUpper() == (m_restorePara.buildId ?? "").ToUpper()) &&
                                         (m_restorePara.buildId != ""))
                                     {
                                         comboBoxImageFolder.SelectedIndex = comboBoxImageFolder.Items.Count - 1;

@@ -134,6 +134,26 @@ namespace SmartRecovery.Tests
         }
 
         [Fact]
+        public void ImagesAreListedWithoutAStoredRestore()
+        {
+            using (Sim sim = new Sim())
+            {
+                Images(sim);
+                File.Delete("D:/home/partimag/comm.ini");
+                QuerySetting.QuerySelmeriaSmartRecoveryParameterFromBIOS();
+                var listed = new List<string>();
+
+                Show(recovery =>
+                {
+                    listed = Ui.Get<ComboBox>(recovery, "comboBoxImageFolder").Items.Cast<string>().ToList();
+                    return Close(recovery);
+                });
+
+                Assert.Equal(new[] { "SR-100_7", "SR-100_8" }, listed.OrderBy(i => i));
+            }
+        }
+
+        [Fact]
         public void PluginListsUsbDisksOnly()
         {
             using (Sim sim = new Sim())
