@@ -160,7 +160,6 @@ namespace selsaRix
 
             IntPtr ptr = IntPtr.Zero;
             byte[] data = new byte[1];
-            int _data = 0;
 
             // Forcing off for zero also keeps the divisor line from dividing by zero.
             if (frequency == 0)
@@ -175,8 +174,7 @@ namespace selsaRix
                 Marshal.Copy(ptr, data, 0, data.Length);
                 Marshal.FreeHGlobal(ptr);
 
-                _data = data[0];
-                mxSetIoData(m_hIo, beepAddress, _data & 0xFC, 1);
+                mxSetIoData(m_hIo, beepAddress, data[0] & 0xFC, 1);
 
             }
             else
@@ -200,8 +198,7 @@ namespace selsaRix
                 // Sets bits 0 and 1 only when either is clear, keeping the other bits as read.
                 if (data[0] != (data[0] | 3))
                 {
-                    _data = data[0];
-                    mxSetIoData(m_hIo, beepAddress, _data | 0x03, 1);
+                    mxSetIoData(m_hIo, beepAddress, data[0] | 0x03, 1);
                 }
             }
         }

@@ -119,7 +119,7 @@ namespace selsaRix
         };
         #endregion
 
-        #region Define variable in Maunal recovery page
+        #region Define variable in Manual recovery page
         public struct RestorePara
         {
             public string result;
@@ -143,7 +143,7 @@ namespace selsaRix
         };
         #endregion
 
-        #region Define variable in clone and Customization page in maunal recovery
+        #region Define variable in clone and Customization page in manual recovery
         public struct ImagePara
         {
             public string model;
@@ -201,8 +201,6 @@ namespace selsaRix
             // throws, the exception is swallowed, and the result stays -1.
             if (bootTime < 0)
             {
-                string value_str = null;
-
                 RegistryKey hklm = Registry.LocalMachine.OpenSubKey("Software", true);
                 if (hklm != null)
                 {
@@ -228,8 +226,7 @@ namespace selsaRix
                     {
                         try
                         {
-                            value_str = (string)key.GetValue(RegistryKeyServiceReadyTime);
-                            bootTime = Convert.ToInt32(value_str);
+                            bootTime = Convert.ToInt32((string)key.GetValue(RegistryKeyServiceReadyTime));
                         }
                         catch
                         { }
@@ -595,7 +592,7 @@ namespace selsaRix
                 MxGeneralIo.m_wdgManual = Convert.ToUInt16(sb.ToString(), 0x10);
 
                 GetPrivateProfileString(modelName, startAddr, startAddrDefault, sb, sb.Capacity, biosSettingFile);
-                selmeriaSrCmosstartAddr = Convert.ToByte(sb.ToString(), 0x10);
+                selmeriaSrCmosStartAddr = Convert.ToByte(sb.ToString(), 0x10);
 
                 // The buffer is created here, and every Get/Set accessor below indexes it. This
                 // query must therefore run before any accessor, WriteSettingToCmos or SetBootTime,
@@ -611,14 +608,14 @@ namespace selsaRix
                 // left out of the sum, because the loop stops one short of the array length.
                 for (uint i = 0; i < selmeriaSrCmosData.Count() - 1; i++)
                 {
-                    selmeriaSrCmosData[i] = MxGeneralIo.GetCmosData(Convert.ToUInt32(selmeriaSrCmosstartAddr) + i);
+                    selmeriaSrCmosData[i] = MxGeneralIo.GetCmosData(selmeriaSrCmosStartAddr + i);
                     checksumByMXSR += selmeriaSrCmosData[i];
                 }
 
                 // The stored checksum is read separately so it can be compared with the low byte
                 // of the sum. For example, if the bytes sum to 0x1A3, the stored checksum must be
                 // 0xA3.
-                selmeriaSrCmosData[Convert.ToUInt32(SelmeriaSrCmos.checksum)] = MxGeneralIo.GetCmosData(Convert.ToUInt32(selmeriaSrCmosstartAddr) + Convert.ToUInt32(SelmeriaSrCmos.checksum));
+                selmeriaSrCmosData[Convert.ToUInt32(SelmeriaSrCmos.checksum)] = MxGeneralIo.GetCmosData(selmeriaSrCmosStartAddr + Convert.ToUInt32(SelmeriaSrCmos.checksum));
 
                 MxGeneralIo.Close();
 
@@ -654,14 +651,14 @@ namespace selsaRix
 
             MxGeneralIo.Open();
 
-            MxGeneralIo.SetCmosData(Convert.ToUInt32(selmeriaSrCmosstartAddr) + Convert.ToUInt32(SelmeriaSrCmos.plugin), selmeriaSrCmosData[Convert.ToUInt32(SelmeriaSrCmos.plugin)]);
-            MxGeneralIo.SetCmosData(Convert.ToUInt32(selmeriaSrCmosstartAddr) + Convert.ToUInt32(SelmeriaSrCmos.bootFailTimeout), selmeriaSrCmosData[Convert.ToUInt32(SelmeriaSrCmos.bootFailTimeout)]);
-            MxGeneralIo.SetCmosData(Convert.ToUInt32(selmeriaSrCmosstartAddr) + Convert.ToUInt32(SelmeriaSrCmos.bootFailCount), selmeriaSrCmosData[Convert.ToUInt32(SelmeriaSrCmos.bootFailCount)]);
-            MxGeneralIo.SetCmosData(Convert.ToUInt32(selmeriaSrCmosstartAddr) + Convert.ToUInt32(SelmeriaSrCmos.recoveryRetryTimes), selmeriaSrCmosData[Convert.ToUInt32(SelmeriaSrCmos.recoveryRetryTimes)]);
-            MxGeneralIo.SetCmosData(Convert.ToUInt32(selmeriaSrCmosstartAddr) + Convert.ToUInt32(SelmeriaSrCmos.osBusDevFun), selmeriaSrCmosData[Convert.ToUInt32(SelmeriaSrCmos.osBusDevFun)]);
-            MxGeneralIo.SetCmosData(Convert.ToUInt32(selmeriaSrCmosstartAddr) + Convert.ToUInt32(SelmeriaSrCmos.osPortPartition), selmeriaSrCmosData[Convert.ToUInt32(SelmeriaSrCmos.osPortPartition)]);
-            MxGeneralIo.SetCmosData(Convert.ToUInt32(selmeriaSrCmosstartAddr) + Convert.ToUInt32(SelmeriaSrCmos.cloneBusDevFun), selmeriaSrCmosData[Convert.ToUInt32(SelmeriaSrCmos.cloneBusDevFun)]);
-            MxGeneralIo.SetCmosData(Convert.ToUInt32(selmeriaSrCmosstartAddr) + Convert.ToUInt32(SelmeriaSrCmos.clonePortPartition), selmeriaSrCmosData[Convert.ToUInt32(SelmeriaSrCmos.clonePortPartition)]);
+            MxGeneralIo.SetCmosData(selmeriaSrCmosStartAddr + Convert.ToUInt32(SelmeriaSrCmos.plugin), selmeriaSrCmosData[Convert.ToUInt32(SelmeriaSrCmos.plugin)]);
+            MxGeneralIo.SetCmosData(selmeriaSrCmosStartAddr + Convert.ToUInt32(SelmeriaSrCmos.bootFailTimeout), selmeriaSrCmosData[Convert.ToUInt32(SelmeriaSrCmos.bootFailTimeout)]);
+            MxGeneralIo.SetCmosData(selmeriaSrCmosStartAddr + Convert.ToUInt32(SelmeriaSrCmos.bootFailCount), selmeriaSrCmosData[Convert.ToUInt32(SelmeriaSrCmos.bootFailCount)]);
+            MxGeneralIo.SetCmosData(selmeriaSrCmosStartAddr + Convert.ToUInt32(SelmeriaSrCmos.recoveryRetryTimes), selmeriaSrCmosData[Convert.ToUInt32(SelmeriaSrCmos.recoveryRetryTimes)]);
+            MxGeneralIo.SetCmosData(selmeriaSrCmosStartAddr + Convert.ToUInt32(SelmeriaSrCmos.osBusDevFun), selmeriaSrCmosData[Convert.ToUInt32(SelmeriaSrCmos.osBusDevFun)]);
+            MxGeneralIo.SetCmosData(selmeriaSrCmosStartAddr + Convert.ToUInt32(SelmeriaSrCmos.osPortPartition), selmeriaSrCmosData[Convert.ToUInt32(SelmeriaSrCmos.osPortPartition)]);
+            MxGeneralIo.SetCmosData(selmeriaSrCmosStartAddr + Convert.ToUInt32(SelmeriaSrCmos.cloneBusDevFun), selmeriaSrCmosData[Convert.ToUInt32(SelmeriaSrCmos.cloneBusDevFun)]);
+            MxGeneralIo.SetCmosData(selmeriaSrCmosStartAddr + Convert.ToUInt32(SelmeriaSrCmos.clonePortPartition), selmeriaSrCmosData[Convert.ToUInt32(SelmeriaSrCmos.clonePortPartition)]);
 
             // The command byte is set before the checksum is summed, so the checksum covers the
             // new value.
@@ -670,7 +667,7 @@ namespace selsaRix
             else
                 selmeriaSrCmosData[Convert.ToUInt32(SelmeriaSrCmos.command)] = 0;
 
-            MxGeneralIo.SetCmosData(Convert.ToUInt32(selmeriaSrCmosstartAddr) + Convert.ToUInt32(SelmeriaSrCmos.command), selmeriaSrCmosData[Convert.ToUInt32(SelmeriaSrCmos.command)]);
+            MxGeneralIo.SetCmosData(selmeriaSrCmosStartAddr + Convert.ToUInt32(SelmeriaSrCmos.command), selmeriaSrCmosData[Convert.ToUInt32(SelmeriaSrCmos.command)]);
 
             // The checksum is recomputed over the whole in-memory buffer. That includes the mark,
             // boot time and reserved bytes, which are not written here and still hold the values
@@ -681,7 +678,7 @@ namespace selsaRix
                 checksumByMXSR += selmeriaSrCmosData[i];
             }
 
-            MxGeneralIo.SetCmosData(Convert.ToUInt32(selmeriaSrCmosstartAddr) + Convert.ToUInt32(SelmeriaSrCmos.checksum), Convert.ToByte(checksumByMXSR & 0xFF));
+            MxGeneralIo.SetCmosData(selmeriaSrCmosStartAddr + Convert.ToUInt32(SelmeriaSrCmos.checksum), Convert.ToByte(checksumByMXSR & 0xFF));
 
             MxGeneralIo.Close();
 
@@ -689,7 +686,7 @@ namespace selsaRix
         }
 
         static byte[] selmeriaSrCmosData;
-        static byte selmeriaSrCmosstartAddr;
+        static byte selmeriaSrCmosStartAddr;
         public static void TrigSmartRecovery(bool recovery)
         {
             MxGeneralIo.Open();
@@ -716,21 +713,20 @@ namespace selsaRix
         {
             MxsrRecoveryMode mode = MxsrRecoveryMode.None;
 
-            // The raw value 0x81 is reported as Plugin, not PluginDefaultPort. Any value not
-            // listed stays None.
-            switch (selmeriaSrCmosData[Convert.ToUInt32(SelmeriaSrCmos.plugin)])
+            // PluginDefaultPort is reported as Plugin. Any value not listed stays None.
+            switch ((MxsrRecoveryMode)selmeriaSrCmosData[Convert.ToUInt32(SelmeriaSrCmos.plugin)])
             {
-                case 0:
+                case MxsrRecoveryMode.None:
                     mode = MxsrRecoveryMode.None;
                     break;
-                case 1:
-                case 0x81:
+                case MxsrRecoveryMode.Plugin:
+                case MxsrRecoveryMode.PluginDefaultPort:
                     mode = MxsrRecoveryMode.Plugin;
                     break;
-                case 2:
+                case MxsrRecoveryMode.Auto:
                     mode = MxsrRecoveryMode.Auto;
                     break;
-                case 3:
+                case MxsrRecoveryMode.Manual:
                     mode = MxsrRecoveryMode.Manual;
                     break;
             }
@@ -806,43 +802,43 @@ namespace selsaRix
             // Packing: the device goes in bits 7..3 and the function in bits 2..0. For example,
             // device 2 with function 1 gives 0x11. A device above 31 makes the sum exceed 255, and
             // Convert.ToByte then throws OverflowException.
-            byte reg2 = Convert.ToByte((device << 3) + (function & 0x07));
+            byte busDevFun = Convert.ToByte((device << 3) + (function & 0x07));
             // The port goes in the high nibble and the partition in the low nibble. For example,
             // port 1 with partition 2 gives 0x12. A port above 15 throws OverflowException.
-            byte reg3 = Convert.ToByte((port << 4) + (part & 0x0f)); ;
+            byte portPartition = Convert.ToByte((port << 4) + (part & 0x0f));
             // true selects the clone disk registers and false selects the OS disk registers. Only
             // the buffer changes until WriteSettingToCmos is called.
             if (type)
             {
-                selmeriaSrCmosData[Convert.ToUInt32(QuerySetting.SelmeriaSrCmos.cloneBusDevFun)] = reg2;
-                selmeriaSrCmosData[Convert.ToUInt32(QuerySetting.SelmeriaSrCmos.clonePortPartition)] = reg3;
+                selmeriaSrCmosData[Convert.ToUInt32(QuerySetting.SelmeriaSrCmos.cloneBusDevFun)] = busDevFun;
+                selmeriaSrCmosData[Convert.ToUInt32(QuerySetting.SelmeriaSrCmos.clonePortPartition)] = portPartition;
             }
             else
             {
-                selmeriaSrCmosData[Convert.ToUInt32(QuerySetting.SelmeriaSrCmos.osBusDevFun)] = reg2;
-                selmeriaSrCmosData[Convert.ToUInt32(QuerySetting.SelmeriaSrCmos.osPortPartition)] = reg3;
+                selmeriaSrCmosData[Convert.ToUInt32(QuerySetting.SelmeriaSrCmos.osBusDevFun)] = busDevFun;
+                selmeriaSrCmosData[Convert.ToUInt32(QuerySetting.SelmeriaSrCmos.osPortPartition)] = portPartition;
             }
         }
         public static void GetDisk(bool type, ref byte device, ref byte function, ref byte port, ref byte part)
         {
-            int reg1;
-            int reg2;
+            int busDevFun;
+            int portPartition;
             if (type)
             {
-                reg1 = selmeriaSrCmosData[Convert.ToUInt32(QuerySetting.SelmeriaSrCmos.cloneBusDevFun)];
-                reg2 = selmeriaSrCmosData[Convert.ToUInt32(QuerySetting.SelmeriaSrCmos.clonePortPartition)];
+                busDevFun = selmeriaSrCmosData[Convert.ToUInt32(QuerySetting.SelmeriaSrCmos.cloneBusDevFun)];
+                portPartition = selmeriaSrCmosData[Convert.ToUInt32(QuerySetting.SelmeriaSrCmos.clonePortPartition)];
             }
             else
             {
-                reg1 = selmeriaSrCmosData[Convert.ToUInt32(QuerySetting.SelmeriaSrCmos.osBusDevFun)];
-                reg2 = selmeriaSrCmosData[Convert.ToUInt32(QuerySetting.SelmeriaSrCmos.osPortPartition)];
+                busDevFun = selmeriaSrCmosData[Convert.ToUInt32(QuerySetting.SelmeriaSrCmos.osBusDevFun)];
+                portPartition = selmeriaSrCmosData[Convert.ToUInt32(QuerySetting.SelmeriaSrCmos.osPortPartition)];
             }
             // This is the reverse of SetDisk's packing. For example, 0x11 gives device 2 and
             // function 1, and 0x12 gives port 1 and partition 2.
-            device = Convert.ToByte(reg1 >> 3); ;
-            function = Convert.ToByte(reg1 & 0x07);
-            port = Convert.ToByte(reg2 >> 4);
-            part = Convert.ToByte(reg2 & 0x0F);
+            device = Convert.ToByte(busDevFun >> 3);
+            function = Convert.ToByte(busDevFun & 0x07);
+            port = Convert.ToByte(portPartition >> 4);
+            part = Convert.ToByte(portPartition & 0x0F);
         }
         public static uint GetOsBusDev()
         {

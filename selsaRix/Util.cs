@@ -57,7 +57,6 @@ namespace selsaRix
         /// </summary>
         public static void Shutdown()
         {
-            ManagementBaseObject mboShutdown = null;
             ManagementClass mcWin32 = new ManagementClass("Win32_OperatingSystem");
             mcWin32.Get();
             // You can't shutdown without security privileges
@@ -67,7 +66,7 @@ namespace selsaRix
             mboShutdownParams["Flags"] = "2";
             mboShutdownParams["Reserved"] = "0";
             foreach (ManagementObject manObj in mcWin32.GetInstances())
-                mboShutdown = manObj.InvokeMethod("Win32Shutdown", mboShutdownParams, null);
+                manObj.InvokeMethod("Win32Shutdown", mboShutdownParams, null);
         }
 
         /// <summary>
@@ -363,16 +362,14 @@ namespace selsaRix
             // GUID_DEVINTERFACE_USB_DEVICE (A5DCBF10-6530-11D2-901F-00C04FB951ED) is the generic USB device interface. This interface is registered by the USB bus driver for all USB devices that are connected to the system.
             Guid gUsbGuid = new Guid(0xA5DCBF10, 0x6530, 0x11D2, 0x90, 0x1F, 0x00, 0xC0, 0x4F, 0xB9, 0x51, 0xED);
 
-            IntPtr MemberOf = IntPtr.Zero;
             // DIGCF_DEVICEINTERFACE makes the GUID an interface class; DIGCF_PRESENT limits the
             // set to devices now attached.
             int Options = Win32DeviceMgmt.DIGCF_DEVICEINTERFACE | Win32DeviceMgmt.DIGCF_PRESENT;
-            IntPtr HardwareDevInfo = IntPtr.Zero;
             IntPtr DeviceInfoSet = IntPtr.Zero;
 
             try
             {
-                DeviceInfoSet = Win32DeviceMgmt.SetupDiGetClassDevs(ref gUsbGuid, IntPtr.Zero, MemberOf, Options);
+                DeviceInfoSet = Win32DeviceMgmt.SetupDiGetClassDevs(ref gUsbGuid, IntPtr.Zero, IntPtr.Zero, Options);
 
                 if (DeviceInfoSet == IntPtr.Zero) return;
 
@@ -380,7 +377,7 @@ namespace selsaRix
                 // keeps its old entries.
                 linklist.Clear();
 
-                // Index-based walk that ends only on ERROR_NO_MORE_FILES. An index failing for any
+                // Index-based walk that ends only on ERROR_NO_MORE_ITEMS. An index failing for any
                 // other reason is skipped.
                 for(int i=0;;i++)
                 {
@@ -392,8 +389,7 @@ namespace selsaRix
                     int result = Win32DeviceMgmt.SetupDiEnumDeviceInfo(DeviceInfoSet, i, ref dia);
                     if (result == 0)
                     {
-                        int _error = Win32DeviceMgmt.GetLastError();
-                        if (_error == Win32DeviceMgmt.ERROR_NO_MORE_FILES) break;
+                        if (Win32DeviceMgmt.GetLastError() == Win32DeviceMgmt.ERROR_NO_MORE_ITEMS) break;
                         continue;
                     }
 
@@ -420,13 +416,12 @@ namespace selsaRix
         {
             StringBuilder sbDeviceInstanceId = new StringBuilder(0);
             Int32 deviceInstanceIdSize = 0;
-            Int32 sucess = Win32DeviceMgmt.SetupDiGetDeviceInstanceId(DeviceInfoSet, ref DeviceInfoData, sbDeviceInstanceId, 0, ref deviceInstanceIdSize);
+            Int32 success = Win32DeviceMgmt.SetupDiGetDeviceInstanceId(DeviceInfoSet, ref DeviceInfoData, sbDeviceInstanceId, 0, ref deviceInstanceIdSize);
 
             sbDeviceInstanceId = new StringBuilder(deviceInstanceIdSize);
-            Int32 rqSize = deviceInstanceIdSize;
 
-            sucess = Win32DeviceMgmt.SetupDiGetDeviceInstanceId(DeviceInfoSet, ref DeviceInfoData, sbDeviceInstanceId, rqSize, ref deviceInstanceIdSize);
-            if (sucess == 1)
+            success = Win32DeviceMgmt.SetupDiGetDeviceInstanceId(DeviceInfoSet, ref DeviceInfoData, sbDeviceInstanceId, deviceInstanceIdSize, ref deviceInstanceIdSize);
+            if (success == 1)
                 return sbDeviceInstanceId.ToString();
             else
                 return string.Empty;
@@ -458,7 +453,6 @@ namespace selsaRix
         /// </summary>
         private static byte[] GetDeviceProperty(IntPtr DeviceInfoSet, Win32DeviceMgmt.SP_DEVINFO_DATA DeviceInfoData, SetupDiGetDeviceRegistryPropertyEnum property)
         {
-            StringBuilder sb = new StringBuilder(0);
             uint propertyRegDataType;
             byte[] result = null;
 
@@ -484,16 +478,14 @@ namespace selsaRix
         /// </summary>
         public static void GetsScsiPnPDeviceId(ref LinkedList<UsbDevInfo> linklist)
         {
-            Guid gsusbGuid = new Guid("53f56307-b6bf-11d0-94f2-00a0c91efb8b");
+            Guid gDiskGuid = new Guid("53f56307-b6bf-11d0-94f2-00a0c91efb8b");
 
-            IntPtr MemberOf = IntPtr.Zero;
             int Options = Win32DeviceMgmt.DIGCF_DEVICEINTERFACE | Win32DeviceMgmt.DIGCF_PRESENT;
-            IntPtr HardwareDevInfo = IntPtr.Zero;
             IntPtr DeviceInfoSet = IntPtr.Zero;
 
             try
             {
-                DeviceInfoSet = Win32DeviceMgmt.SetupDiGetClassDevs(ref gsusbGuid, IntPtr.Zero, MemberOf, Options);
+                DeviceInfoSet = Win32DeviceMgmt.SetupDiGetClassDevs(ref gDiskGuid, IntPtr.Zero, IntPtr.Zero, Options);
 
                 if (DeviceInfoSet == IntPtr.Zero) return;
 
@@ -507,8 +499,7 @@ namespace selsaRix
                     int result = Win32DeviceMgmt.SetupDiEnumDeviceInfo(DeviceInfoSet, i, ref dia);
                     if (result == 0)
                     {
-                        int _error = Win32DeviceMgmt.GetLastError();
-                        if (_error == Win32DeviceMgmt.ERROR_NO_MORE_FILES) break;
+                        if (Win32DeviceMgmt.GetLastError() == Win32DeviceMgmt.ERROR_NO_MORE_ITEMS) break;
                         continue;
                     }
 
