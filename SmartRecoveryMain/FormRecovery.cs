@@ -19,10 +19,6 @@ namespace SmartRecoveryMain
     {
         int m_sysDiskIndex = 0;
         int m_sysPartIndex = 0;
-        EventHandler evRbRecoveryMethod;
-        EventHandler evComboboxSelectIndexChanged;
-        KeyPressEventHandler kpevTextBox;
-        EventHandler evTextBoxValidated;
         AutoResetEvent backgroundApplyResetEvent = new AutoResetEvent(false);
         AutoResetEvent backgroundPlayBeepResetEvent = new AutoResetEvent(false);
         AutoResetEvent backgroundDetectDiskResetEvent = new AutoResetEvent(false);
@@ -53,7 +49,7 @@ namespace SmartRecoveryMain
         /// </summary>
         public FormRecovery()
         {            
-            // realizar the UI
+            // realize the UI
             InitializeComponent();
 
             m_diskInfo = new LinkedList<DiskInfo>();
@@ -71,7 +67,7 @@ namespace SmartRecoveryMain
 
             strString = StringResource.GetString("FormRecoveryTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this, strString);
+                toolTipRecovery.SetToolTip(this, strString);
 
             strString = StringResource.GetString("FormRecoveryGroupBoxRecoveryMethod");
             if (strString != null)
@@ -79,7 +75,7 @@ namespace SmartRecoveryMain
 
             strString = StringResource.GetString("FormRecoveryGroupBoxRecoveryMethodTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.groupBoxRecoveryMethod, strString);
+                toolTipRecovery.SetToolTip(this.groupBoxRecoveryMethod, strString);
 
             strString = StringResource.GetString("FormRecoveryRadioButtonPlugin");
             if (strString != null)
@@ -87,7 +83,7 @@ namespace SmartRecoveryMain
 
             strString = StringResource.GetString("FormRecoveryRadioButtonPluginTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.radioButtonPlugin, strString);
+                toolTipRecovery.SetToolTip(this.radioButtonPlugin, strString);
 
             strString = StringResource.GetString("FormRecoveryRadioButtonAuto");
             if (strString != null)
@@ -95,7 +91,7 @@ namespace SmartRecoveryMain
 
             strString = StringResource.GetString("FormRecoveryRadioButtonAutoTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.radioButtonAuto, strString);
+                toolTipRecovery.SetToolTip(this.radioButtonAuto, strString);
 
             strString = StringResource.GetString("FormRecoveryRadioButtonManual");
             if (strString != null)
@@ -103,7 +99,7 @@ namespace SmartRecoveryMain
 
             strString = StringResource.GetString("FormRecoveryRadioButtonManualTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.radioButtonManual, strString);
+                toolTipRecovery.SetToolTip(this.radioButtonManual, strString);
 
             strString = StringResource.GetString("FormRecoveryRadioButtonNone");
             if (strString != null)
@@ -111,7 +107,7 @@ namespace SmartRecoveryMain
 
             strString = StringResource.GetString("FormRecoveryRadioButtonNoneTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.radioButtonNone, strString);
+                toolTipRecovery.SetToolTip(this.radioButtonNone, strString);
 
             strString = StringResource.GetString("FormRecoveryGroupBoxAutoCond");
             if (strString != null)
@@ -119,7 +115,7 @@ namespace SmartRecoveryMain
 
             strString = StringResource.GetString("FormRecoveryGroupBoxAutoCondTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.groupBoxAutoCond, strString);
+                toolTipRecovery.SetToolTip(this.groupBoxAutoCond, strString);
 
             strString = StringResource.GetString("FormRecoveryLabelLastBootTime");
             if (strString != null)
@@ -127,7 +123,7 @@ namespace SmartRecoveryMain
 
             strString = StringResource.GetString("FormRecoveryLabelLastBootTimeTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.labelLastBootTime, strString);
+                toolTipRecovery.SetToolTip(this.labelLastBootTime, strString);
 
             strString = StringResource.GetString("FormRecoveryLabelBootFailTimeout");
             if (strString != null)
@@ -135,7 +131,7 @@ namespace SmartRecoveryMain
 
             strString = StringResource.GetString("FormRecoveryLabelBootFailTimeoutTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.labelBootFailTimeout, strString);
+                toolTipRecovery.SetToolTip(this.labelBootFailTimeout, strString);
 
             strString = StringResource.GetString("FormRecoveryLabelRecoveryRetry");
             if (strString != null)
@@ -143,7 +139,7 @@ namespace SmartRecoveryMain
 
             strString = StringResource.GetString("FormRecoveryLabelRecoveryRetryTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.labelRecoveryRetry, strString);
+                toolTipRecovery.SetToolTip(this.labelRecoveryRetry, strString);
 
             strString = StringResource.GetString("FormRecoveryLabelBootFailCount");
             if (strString != null)
@@ -151,7 +147,7 @@ namespace SmartRecoveryMain
 
             strString = StringResource.GetString("FormRecoveryLabelBootFailCountTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.labelBootFailCount, strString);
+                toolTipRecovery.SetToolTip(this.labelBootFailCount, strString);
 
             strString = StringResource.GetString("FormRecoveryCheckBoxRecoveryPeriod");
             if (strString != null)
@@ -159,7 +155,7 @@ namespace SmartRecoveryMain
 
             strString = StringResource.GetString("FormRecoveryCheckBoxRecoveryPeriodTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.checkBoxRecoveryPeriod, strString);
+                toolTipRecovery.SetToolTip(this.checkBoxRecoveryPeriod, strString);
 
             strString = StringResource.GetString("FormRecoveryLabelSelectStartDateTime");
             if (strString != null)
@@ -167,7 +163,7 @@ namespace SmartRecoveryMain
 
             strString = StringResource.GetString("FormRecoveryLabelSelectStartDateTimeTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.checkBoxSelectStartDateTime, strString);
+                toolTipRecovery.SetToolTip(this.checkBoxSelectStartDateTime, strString);
 
             strString = StringResource.GetString("FormRecoveryGroupSource");
             if (strString != null)
@@ -175,7 +171,7 @@ namespace SmartRecoveryMain
 
             strString = StringResource.GetString("FormRecoveryGroupSourceTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.groupSource, strString);
+                toolTipRecovery.SetToolTip(this.groupSource, strString);
 
             strString = StringResource.GetString("FormRecoveryLabelSourceInfo");
             if (strString != null)
@@ -183,7 +179,7 @@ namespace SmartRecoveryMain
 
             strString = StringResource.GetString("FormRecoveryLabelSourceInfoTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.labelSourceInfo, strString);
+                toolTipRecovery.SetToolTip(this.labelSourceInfo, strString);
 
             strString = StringResource.GetString("FormRecoveryLabelSelectFolderFile");
             if (strString != null)
@@ -191,7 +187,7 @@ namespace SmartRecoveryMain
 
             strString = StringResource.GetString("FormRecoveryLabelSelectFolderFileTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.labelSelectFolderFile, strString);
+                toolTipRecovery.SetToolTip(this.labelSelectFolderFile, strString);
 
             strString = StringResource.GetString("FormRecoveryGroupOption");
             if (strString != null)
@@ -199,7 +195,7 @@ namespace SmartRecoveryMain
 
             strString = StringResource.GetString("FormRecoveryGroupOptionTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.groupOption, strString);
+                toolTipRecovery.SetToolTip(this.groupOption, strString);
 
             strString = StringResource.GetString("FormRecoveryCheckBoxBeep");
             if (strString != null)
@@ -207,7 +203,7 @@ namespace SmartRecoveryMain
 
             strString = StringResource.GetString("FormRecoveryCheckBoxBeepTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.checkBoxBeep, strString);
+                toolTipRecovery.SetToolTip(this.checkBoxBeep, strString);
 
             strString = StringResource.GetString("FormRecoveryButtonSuccessPreview");
             if (strString != null)
@@ -215,7 +211,7 @@ namespace SmartRecoveryMain
 
             strString = StringResource.GetString("FormRecoveryButtonSuccessPreviewTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.buttonSuccessPreview, strString);
+                toolTipRecovery.SetToolTip(this.buttonSuccessPreview, strString);
 
             strString = StringResource.GetString("FormRecoveryButtonFailPreview");
             if (strString != null)
@@ -223,7 +219,7 @@ namespace SmartRecoveryMain
 
             strString = StringResource.GetString("FormRecoveryButtonFailPreviewTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.buttonFailPreview, strString);
+                toolTipRecovery.SetToolTip(this.buttonFailPreview, strString);
 
             strString = StringResource.GetString("FormRecoveryButtonStartRecovery");
             if (strString != null)
@@ -231,7 +227,7 @@ namespace SmartRecoveryMain
 
             strString = StringResource.GetString("FormRecoveryButtonStartRecoveryTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.buttonStartRecovery, strString);
+                toolTipRecovery.SetToolTip(this.buttonStartRecovery, strString);
 
             strString = StringResource.GetString("FormRecoveryButtonDeleteImage");
             if (strString != null)
@@ -239,45 +235,44 @@ namespace SmartRecoveryMain
 
             strString = StringResource.GetString("FormRecoveryButtonDeleteImageTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.buttonDelete, strString);
+                toolTipRecovery.SetToolTip(this.buttonDelete, strString);
 
             strString = StringResource.GetString("FormRecoveryTextBoxLastBootTimeTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.textBoxLastBootTime, strString);
+                toolTipRecovery.SetToolTip(this.textBoxLastBootTime, strString);
 
             strString = StringResource.GetString("FormRecoveryTextBoxBootFailTimeoutTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.textBoxBootFailTimeout, strString);
+                toolTipRecovery.SetToolTip(this.textBoxBootFailTimeout, strString);
 
             strString = StringResource.GetString("FormRecoveryTextBoxRecoveryRetryTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.textBoxRecoveryRetry, strString);
+                toolTipRecovery.SetToolTip(this.textBoxRecoveryRetry, strString);
 
             strString = StringResource.GetString("FormRecoveryTextBoxBootFailCountTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.textBoxBootFailCount, strString);
+                toolTipRecovery.SetToolTip(this.textBoxBootFailCount, strString);
 
             strString = StringResource.GetString("FormRecoveryTextBoxRecoveryPeriodDayTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.textBoxRecoveryPeriodDay, strString);
+                toolTipRecovery.SetToolTip(this.textBoxRecoveryPeriodDay, strString);
 
             strString = StringResource.GetString("FormRecoveryDateTimePickerNextRecoveryTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.dateTimePickerNextRecovery, strString);
+                toolTipRecovery.SetToolTip(this.dateTimePickerNextRecovery, strString);
 
             strString = StringResource.GetString("FormRecoveryComboBoxSourceTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.comboBoxSource, strString);
+                toolTipRecovery.SetToolTip(this.comboBoxSource, strString);
 
             strString = StringResource.GetString("FormRecoverycomboBoxImageFolderTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.comboBoxImageFolder, strString);
+                toolTipRecovery.SetToolTip(this.comboBoxImageFolder, strString);
 
             strString = StringResource.GetString("FormRecoveryRichTextBoxImageInfoTip");
             if (strString != null)
-                toolTipRecovery.SetToolTip((Control)this.richTextBoxImageInfo, strString);
+                toolTipRecovery.SetToolTip(this.richTextBoxImageInfo, strString);
 
-            evRbRecoveryMethod = new EventHandler(radioButtonEvent_CheckedChanged);
             // Auto, Manual, None and Plugin share one handler. It tells the senders apart and
             // reacts to whichever button is now checked.
             radioButtonAuto.CheckedChanged += new EventHandler(radioButtonEvent_CheckedChanged);
@@ -324,19 +319,16 @@ namespace SmartRecoveryMain
 
             // The KeyPress filter and the Validated clamp together keep these four boxes as
             // in-range unsigned integers.
-            kpevTextBox = new KeyPressEventHandler(textBox_KeyPress);
             textBoxBootFailCount.KeyPress += new KeyPressEventHandler(textBox_KeyPress);
             textBoxBootFailTimeout.KeyPress += new KeyPressEventHandler(textBox_KeyPress);
             textBoxRecoveryRetry.KeyPress += new KeyPressEventHandler(textBox_KeyPress);
             textBoxRecoveryPeriodDay.KeyPress += new KeyPressEventHandler(textBox_KeyPress);
 
-            evTextBoxValidated = new EventHandler(textBox_Validated);
             textBoxBootFailCount.Validated += new EventHandler(textBox_Validated);
             textBoxBootFailTimeout.Validated += new EventHandler(textBox_Validated);
             textBoxRecoveryRetry.Validated += new EventHandler(textBox_Validated);
             textBoxRecoveryPeriodDay.Validated += new EventHandler(textBox_Validated);
 
-            evComboboxSelectIndexChanged = new EventHandler(comboBox_SelectedIndexChanged);
             comboBoxSource.SelectedIndexChanged += new EventHandler(comboBox_SelectedIndexChanged);
             comboBoxImageFolder.SelectedIndexChanged += new EventHandler(comboBox_SelectedIndexChanged);
 
@@ -370,7 +362,7 @@ namespace SmartRecoveryMain
                 if ((comboBoxSource.Items.Count > 0) && (comboBoxImageFolder.Items.Count > 0))
                 {
                     string filePath = m_deviceNamesList.ElementAt(comboBoxSource.SelectedIndex) +
-                        "/home/partimag/" + comboBoxImageFolder.Text;
+                        QuerySetting.imagePath + "/" + comboBoxImageFolder.Text;
 
                     // The controls stay disabled while the worker deletes.
                     // backgroundDeleteImage_RunWorkerCompleted re-enables them.
@@ -419,8 +411,7 @@ namespace SmartRecoveryMain
         void toolTipRecovery_Popup(object sender, PopupEventArgs e)
         {
             ToolTip s = sender as ToolTip;
-            Size sz = new Size();
-            sz = GetToolTipSize(s.GetToolTip(e.AssociatedControl));
+            Size sz = GetToolTipSize(s.GetToolTip(e.AssociatedControl));
             sz.Width += 8;
             sz.Height += 4;
             e.ToolTipSize = sz;
@@ -545,7 +536,7 @@ namespace SmartRecoveryMain
                 try
                 {
                     // search candidate image from USB, DVD, and CD
-                    string path = m_deviceNamesList.ElementAt(cb.SelectedIndex) + "/home/partimag";
+                    string path = m_deviceNamesList.ElementAt(cb.SelectedIndex) + QuerySetting.imagePath;
                     // Images are folders under \home\partimag. A folder counts only if a sibling
                     // file named "<folder>.ini" exists.
                     string[] candidatePaths = Directory.GetDirectories(path);
@@ -614,7 +605,7 @@ namespace SmartRecoveryMain
                     string checkModel = cb.Text.Remove(cb.Text.IndexOf('_'));
                     string checkBuildId = cb.Text.Remove(0, (cb.Text.IndexOf('_') + 1));
                     string imageFolderPath = m_deviceNamesList.ElementAt(comboBoxSource.SelectedIndex) +
-                        "/home/partimag/" + comboBoxImageFolder.Text;
+                        QuerySetting.imagePath + "/" + comboBoxImageFolder.Text;
                     // Only the part of the clonezilla-img file before the first '.' is used as the
                     // creation text; an image without the file shows none.
                     string imageCreateFile = imageFolderPath + "/clonezilla-img";
@@ -883,7 +874,7 @@ namespace SmartRecoveryMain
             backgroundDeleteImage.ProgressChanged += new ProgressChangedEventHandler(backgroundDeleteImage_ProgressChanged);
             backgroundDeleteImage.RunWorkerCompleted += new RunWorkerCompletedEventHandler(backgroundDeleteImage_RunWorkerCompleted);
 
-            // reralize the dateTimePickerNextRecovery
+            // realize the dateTimePickerNextRecovery
             dateTimePickerNextRecovery.ValueChanged += new EventHandler(dateTimePickerNextRecovery_ValueChanged);
         }
 
@@ -1022,12 +1013,12 @@ namespace SmartRecoveryMain
             String messageBoxCaption;
             // The answers are kept in a local: setting the form's own DialogResult closes a modal
             // form at once under Mono, before the settings below are saved.
-            DialogResult DialogResult;
+            DialogResult answer;
 
             // The None mode skips the prompt and is treated as "No", so settings are saved without
             // restarting.
             if (radioButtonNone.Checked)
-                DialogResult = System.Windows.Forms.DialogResult.No;
+                answer = System.Windows.Forms.DialogResult.No;
             else
             {
                 messageBoxCaption = StringResource.GetString("MsgCapQuestion");
@@ -1038,13 +1029,13 @@ namespace SmartRecoveryMain
                 if (message == null)
                     message = SmartRecoveryMain.Properties.Resources.MsgTxtRecoveryNow;
 
-                DialogResult = MessageBox.Show(message, messageBoxCaption,
+                answer = MessageBox.Show(message, messageBoxCaption,
                     MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
             }
 
             // Cancel saves nothing. Yes and No both save, and only Yes goes on to the restart
             // prompt.
-            if (DialogResult != System.Windows.Forms.DialogResult.Cancel)
+            if (answer != System.Windows.Forms.DialogResult.Cancel)
             {
                 // Save restore mode
                 if (radioButtonAuto.Checked)
@@ -1176,7 +1167,7 @@ namespace SmartRecoveryMain
                     m_restorePara.buildId = "";
                 }
 
-                // Writre restore information
+                // Write restore information
                 try
                 {
                     // The restore parameters go to the selected source device. Write errors are
@@ -1199,7 +1190,7 @@ namespace SmartRecoveryMain
                         using (recoveryEvent)
                             recoveryEvent.Set();
                 }
-                else if (DialogResult == System.Windows.Forms.DialogResult.Yes)
+                else if (answer == System.Windows.Forms.DialogResult.Yes)
                 {
                     String message1;
                     String messageBoxCaption1;
@@ -1212,10 +1203,10 @@ namespace SmartRecoveryMain
                     if (message1 == null)
                         message1 = SmartRecoveryMain.Properties.Resources.MsgTxtRestartRequired;
                                         
-                    DialogResult = MessageBox.Show(message1, messageBoxCaption1,
+                    answer = MessageBox.Show(message1, messageBoxCaption1,
                         MessageBoxButtons.OKCancel, MessageBoxIcon.Question);
 
-                    if (DialogResult == System.Windows.Forms.DialogResult.OK)
+                    if (answer == System.Windows.Forms.DialogResult.OK)
                     {
                         // Manual mode arms the recovery trigger before shutdown. Plugin mode only
                         // shuts down.
@@ -1230,7 +1221,7 @@ namespace SmartRecoveryMain
                         Environment.Exit(0);
                     }
                 }
-                else if (DialogResult == System.Windows.Forms.DialogResult.No)
+                else if (answer == System.Windows.Forms.DialogResult.No)
                 {;}
             }
             UseWaitCursor = false;
@@ -1257,7 +1248,6 @@ namespace SmartRecoveryMain
         /// </summary>
         void backgroundDetectDisk_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
-            BackgroundWorker worker = sender as BackgroundWorker;
             LinkedList<DiskInfo> testDiskInfo = new LinkedList<DiskInfo>();
             Util.GetDiskInfo(ref testDiskInfo);
 
@@ -1408,44 +1398,44 @@ namespace SmartRecoveryMain
 
                 uint sysDiskIndex = 0;
                 // This finds the system partition, so its disk can be excluded from the sources.
-                foreach (var val in m_partInfo.Select((val, idx) => new { Index=idx, Value=val }))
+                foreach (var part in m_partInfo.Select((val, idx) => new { Index=idx, Value=val }))
                 {
-                    if (val.Value.deviceID == sysPartition)
+                    if (part.Value.deviceID == sysPartition)
                     {
-                        sysDiskIndex = val.Value.diskIndex;
-                        m_sysPartIndex = val.Index;
+                        sysDiskIndex = part.Value.diskIndex;
+                        m_sysPartIndex = part.Index;
                         break;
                     }
                 }
 
-                foreach (var val in m_diskInfo.Select((val, idx) => new { Index = idx, Value = val }))
+                foreach (var disk in m_diskInfo.Select((val, idx) => new { Index = idx, Value = val }))
                 {
-                    if (val.Value.index != sysDiskIndex)
+                    if (disk.Value.index != sysDiskIndex)
                     {
                         // Skip system drive
-                        if (radioButtonPlugin.Checked && (val.Value.interfaceType != "USB"))
+                        if (radioButtonPlugin.Checked && (disk.Value.interfaceType != "USB"))
                         {
                             // only show USB disk for plugin mode
                             continue;
                         }
 
-                        LinkedList<string> testlist = new LinkedList<string>();
+                        LinkedList<string> logicalDisks = new LinkedList<string>();
                         // to let FormatOS can restore
-                        for (int i = 0; i < Convert.ToInt64(val.Value.partitions); i++)
+                        for (int i = 0; i < disk.Value.partitions; i++)
                         {
                             // Based on partition to find logical disk, can't use
                             // Win32_LogicalDiskToPartition directly, this can cause
                             // POP haven't pre-assigned logical disk
                             string partition = string.Format("Disk #{0}, Partition #{1}",
-                                val.Value.index, i);
+                                disk.Value.index, i);
                             string logicalDisk = Util.PartitionToLogicalDisk(partition);
 
                             // Can't find logical disk
                             if (logicalDisk != "")
                             {
-                                foreach (var val1 in m_partInfo.Select((part, idx) => new { Index = idx, Value = part }))
+                                foreach (var part in m_partInfo.Select((part, idx) => new { Index = idx, Value = part }))
                                 {
-                                    if (val1.Value.deviceID != partition )
+                                    if (part.Value.deviceID != partition )
                                     {
                                         continue;
                                     }
@@ -1454,7 +1444,7 @@ namespace SmartRecoveryMain
                                         // A partition qualifies only if it is bootable and its
                                         // logical disk is FAT or FAT32. The first match of a disk
                                         // appends one entry to both index lists.
-                                        if (!val1.Value.bootable)
+                                        if (!part.Value.bootable)
                                         {
                                             // clear logicalDisk, can't boot from the disk
                                             logicalDisk = "";
@@ -1473,11 +1463,11 @@ namespace SmartRecoveryMain
                                                     // to confirm it is a fat type
                                                     if (logicalInfo.fileSystem == "FAT32" || logicalInfo.fileSystem == "FAT")
                                                     {
-                                                        testlist.AddLast(logicalDisk);
-                                                        if (testlist.Count == 1)
+                                                        logicalDisks.AddLast(logicalDisk);
+                                                        if (logicalDisks.Count == 1)
                                                         {
-                                                            m_devicePartIndexList.AddLast (val1.Index);
-                                                            m_deviceDiskIndexList.AddLast(val.Index);
+                                                            m_devicePartIndexList.AddLast (part.Index);
+                                                            m_deviceDiskIndexList.AddLast(disk.Index);
                                                         }
                                                         break;
                                                     }
@@ -1493,7 +1483,7 @@ namespace SmartRecoveryMain
                         // All qualifying drive letters of one disk are joined with spaces into a
                         // single combo entry; the first one is the device name.
                         string s = "";
-                        foreach (string ss in testlist)
+                        foreach (string ss in logicalDisks)
                         {
                             if (s == "")
                                 s += String.Format("{0}",  ss);
@@ -1503,14 +1493,14 @@ namespace SmartRecoveryMain
 
                         if (s != "")
                         {
-                            comboBoxSource.Items.Add(String.Format("{0} ({1})", s, val.Value.model));
-                            m_deviceNamesList.AddLast(testlist.First());
+                            comboBoxSource.Items.Add(String.Format("{0} ({1})", s, disk.Value.model));
+                            m_deviceNamesList.AddLast(logicalDisks.First());
                         }
                     }
                     else
                     {
                         // Remember system disk index for load system setting
-                        m_sysDiskIndex = val.Index;
+                        m_sysDiskIndex = disk.Index;
                     }
                 }
 
