@@ -8,7 +8,6 @@ namespace SmartRecoveryMain
     using System.Windows.Forms;
     using System.IO;
     using System.Threading;
-    using System.Threading;
     using System.Drawing;
 
     using Ionic.Zip;
@@ -165,9 +164,7 @@ namespace SmartRecoveryMain
         /// </summary>
         void textBoxBuildId_Validated(object sender, EventArgs e)
         {
-            String regString = "";
-            regString = Util.RemoveSpecialCharacters(textBoxBuildId.Text);
-            if (regString != textBoxBuildId.Text)
+            if (Util.RemoveSpecialCharacters(textBoxBuildId.Text) != textBoxBuildId.Text)
             {
                 String strMsg = selsaRix.StringResource.GetString("MsgTxtInvalidBuildId");
                 if (null == strMsg)
@@ -179,7 +176,6 @@ namespace SmartRecoveryMain
                 MessageBox.Show(strMsg, strMsgCap, MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
 
-            regString = Util.RemoveSpecialCharacters(textBoxBuildId.Text);
             if (textBoxBuildId.Text == "")
                 labelFolderName.Text = labelFolderName.Tag.ToString() + selsaRix.Util.GetModelName() + "_yyyyMMddHHmmss";
             else
@@ -277,32 +273,32 @@ namespace SmartRecoveryMain
                 // The system drive letter is mapped to its volume and then to its physical drive,
                 // so the source disk is the one holding the running Windows system.
                 String tmpStr2 = Util.LogicalDiskToPartition(tmpStr); //ex:\\.\HarddiskVolume1
-                String tmpStr3 = Util.DiskDriveToPartition(tmpStr2); // ex:\\.\PHYSICALDRIVE1
+                String sysDiskDrive = Util.DiskDriveToPartition(tmpStr2); // ex:\\.\PHYSICALDRIVE1
 
-                foreach (PartitionInfo var in m_partInfo)
+                foreach (PartitionInfo partInfo in m_partInfo)
                 {
-                    if (var.deviceID == tmpStr2)
+                    if (partInfo.deviceID == tmpStr2)
                     {
-                        m_srcPartInfo = var;
+                        m_srcPartInfo = partInfo;
                     }
                 }
 
                 // remove \\?\, ex: \\?\\PHYSICALDRIVE1, \\?\
-                tmpStr3 = string.Format(@"\\.\{0}", tmpStr3.Trim('\\').Trim('.').Trim('\\'));
+                sysDiskDrive = string.Format(@"\\.\{0}", sysDiskDrive.Trim('\\').Trim('.').Trim('\\'));
                 tmpStr2 = "";
 
-                foreach (DiskInfo var in m_diskInfo)
+                foreach (DiskInfo diskInfo in m_diskInfo)
                 {
-                    if (var.deviceID == tmpStr3)
+                    if (diskInfo.deviceID == sysDiskDrive)
                     {
-                        m_srcDiskInfo = var;
+                        m_srcDiskInfo = diskInfo;
 
                         // Collects the drive letters of every partition on the source disk for the
                         // whole-disk item text, e.g. "C:, D:"; partitions without a letter are
                         // skipped.
-                        for (int i = 0; i < ((int)var.partitions); i++)
+                        for (int i = 0; i < diskInfo.partitions; i++)
                         {
-                            String logicalName = Util.PartitionToLogicalDisk(string.Format("Disk #{0}, Partition #{1}", var.index, i));
+                            String logicalName = Util.PartitionToLogicalDisk(string.Format("Disk #{0}, Partition #{1}", diskInfo.index, i));
                             if (logicalName != "")
                             {
                                 if (tmpStr2 != "")
@@ -333,21 +329,21 @@ namespace SmartRecoveryMain
                 m_devicePartDesList.Clear();
                 m_devicePartIndexList.Clear();
                 m_deviceDiskIndexList.Clear();
-                foreach (var val in m_diskInfo.Select((val, idx) => new { idx, val }))
+                foreach (var disk in m_diskInfo.Select((val, idx) => new { idx, val }))
                 {
                     //not source disk
-                    if (m_srcDiskInfo.deviceID != val.val.deviceID)
+                    if (m_srcDiskInfo.deviceID != disk.val.deviceID)
                     {
                         //unallocated
-                        if (val.val.partitions == 0)
+                        if (disk.val.partitions == 0)
                         {
                             // Disks and partitions smaller than 200,000,000 bytes are left out of
                             // the destination list.
-                            if (val.val.size < 200000000)
+                            if (disk.val.size < 200000000)
                                 continue;
 
-                            m_deviceDiskIndexList.AddLast(val.idx);
-                            m_devicePartDesList.AddLast(string.Format("{0}", val.val.model));
+                            m_deviceDiskIndexList.AddLast(disk.idx);
+                            m_devicePartDesList.AddLast(string.Format("{0}", disk.val.model));
                             // -1 marks a whole unallocated disk; later code uses a negative part
                             // index to take the disk size as free space and to force a format.
                             m_devicePartIndexList.AddLast(-1);
@@ -358,14 +354,14 @@ namespace SmartRecoveryMain
                         }
                         else
                         {
-                            for (int i = 0; i < ((int)val.val.partitions); i++)
+                            for (int i = 0; i < disk.val.partitions; i++)
                             {
                                 bool bfind = false;
-                                foreach (var var in m_partInfo.Select((part, idx) => new { idx, val = part }))
+                                foreach (var part in m_partInfo.Select((part, idx) => new { idx, val = part }))
                                 {
-                                    if (i == var.val.index && val.val.index == var.val.diskIndex)
+                                    if (i == part.val.index && disk.val.index == part.val.diskIndex)
                                     {
-                                        if (var.val.size < 200000000)
+                                        if (part.val.size < 200000000)
                                         {
                                             // A partition too small to use breaks out with bfind
                                             // still false, so it gets no combo item and no entries
@@ -373,8 +369,8 @@ namespace SmartRecoveryMain
                                             break;
                                         }
                                         bfind = true;
-                                        m_deviceDiskIndexList.AddLast(val.idx);
-                                        m_devicePartIndexList.AddLast(var.idx);
+                                        m_deviceDiskIndexList.AddLast(disk.idx);
+                                        m_devicePartIndexList.AddLast(part.idx);
                                         tmpStr = selsaRix.StringResource.GetString("CmmStrPartition");
                                         if (null == tmpStr)
                                             tmpStr = SmartRecoveryMain.Properties.Resources.CmmStrPartition;
@@ -382,10 +378,10 @@ namespace SmartRecoveryMain
                                         // The partition number is shown only when the disk has
                                         // more than one partition, otherwise the model name alone
                                         // is enough.
-                                        if (val.val.partitions > 1)
-                                            m_devicePartDesList.AddLast(string.Format("{0}, {2}#{1}", val.val.model, var.val.index, tmpStr));
+                                        if (disk.val.partitions > 1)
+                                            m_devicePartDesList.AddLast(string.Format("{0}, {2}#{1}", disk.val.model, part.val.index, tmpStr));
                                         else
-                                            m_devicePartDesList.AddLast(string.Format("{0}", val.val.model));
+                                            m_devicePartDesList.AddLast(string.Format("{0}", disk.val.model));
                                         break;
                                     }
                                 }
@@ -393,7 +389,7 @@ namespace SmartRecoveryMain
                                 if (!bfind)
                                     continue;
 
-                                string diskString = string.Format("Disk #{0}, Partition #{1}", val.val.index, i);
+                                string diskString = string.Format("Disk #{0}, Partition #{1}", disk.val.index, i);
                                 tmpStr = Util.PartitionToLogicalDisk(diskString);
 
                                 // A partition with no drive letter is still listed, shown as an
@@ -461,15 +457,14 @@ namespace SmartRecoveryMain
         /// </summary>
         void backgroundApply_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
-            byte mBus = 0, mChannel = 0, mId = 0, mLun = 0, mBoot = 0;
+            byte mPort = 0, mChannel = 0, mId = 0, mLun = 0, mBoot = 0;
             uint diskIndex = 0;
 
             LinkedList<PartitionInfo> partList = new LinkedList<PartitionInfo>();
-            Util.GetDiskControllerBus(m_srcDiskInfo, ref mBus, ref mChannel, ref mId, ref mLun);
+            Util.GetDiskControllerBus(m_srcDiskInfo, ref mPort, ref mChannel, ref mId, ref mLun);
             Util.GetPartitionInfo(ref partList);
-            foreach (var var in partList)
+            foreach (var partInfo in partList)
             {
-                var partInfo = var;
                 if (m_srcPartInfo.diskIndex != partInfo.diskIndex)
                     continue;
                 if (partInfo.bootable == true)
@@ -484,14 +479,13 @@ namespace SmartRecoveryMain
             QuerySetting.SetDisk(false, mChannel, mId, mLun, mBoot);
 
             // dest disk
-            Util.GetDiskControllerBus(m_diskInfo.ElementAt(m_deviceDiskIndexList.ElementAt(comboBoxDestination.SelectedIndex)), ref mBus, ref mChannel, ref mId, ref mLun);
+            Util.GetDiskControllerBus(m_diskInfo.ElementAt(m_deviceDiskIndexList.ElementAt(comboBoxDestination.SelectedIndex)), ref mPort, ref mChannel, ref mId, ref mLun);
 
             // This needs a partition entry; when the destination is an unallocated disk its part
             // index is -1, so ElementAt would throw here.
             diskIndex = m_partInfo.ElementAt(m_devicePartIndexList.ElementAt(comboBoxDestination.SelectedIndex)).diskIndex;
-            foreach (var var in partList)
+            foreach (var partInfo in partList)
             {
-                var partInfo = var;
                 if (diskIndex != partInfo.diskIndex)
                     continue;
 
@@ -520,8 +514,8 @@ namespace SmartRecoveryMain
 
                 // The existing folders under home\partimag are read so the new image folder name
                 // does not collide with one already there.
-                String partimgDir = dstDiskPath + "/home/partimag";
-                String[] aryTemp = Directory.GetDirectories(partimgDir);
+                String partimgDir = dstDiskPath + QuerySetting.imagePath;
+                String[] imageFolders = Directory.GetDirectories(partimgDir);
                 String modelName = Util.GetModelName();
 
                 textBoxBuildId.Text = Util.RemoveSpecialCharacters(textBoxBuildId.Text);
@@ -544,7 +538,7 @@ namespace SmartRecoveryMain
                 do
                 {
                     bFind = false;
-                    foreach (string folderPath in aryTemp)
+                    foreach (string folderPath in imageFolders)
                     {
                         if (Path.GetFileName(folderPath).ToUpper() == string.Format("{0}_{1}", modelName, tempBuildId).ToUpper())
                         {
@@ -625,8 +619,6 @@ namespace SmartRecoveryMain
         /// </summary>
         void backgroundDetectDisk_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
-            BackgroundWorker worker = sender as BackgroundWorker;
-
             LinkedList<DiskInfo> tmpDiskInfo = new LinkedList<DiskInfo>();
 
             Util.GetDiskInfo(ref tmpDiskInfo);
@@ -715,10 +707,8 @@ namespace SmartRecoveryMain
 
                     if (logicalDiskStr != "")
                     {
-                        foreach (var val in m_logicalDiskInfo)
+                        foreach (LogicalDiskInfo logicalInfo in m_logicalDiskInfo)
                         {
-                            LogicalDiskInfo logicalInfo = val;
-
                             if (logicalInfo.deviceID != logicalDiskStr)
                                 continue;
 
@@ -733,7 +723,7 @@ namespace SmartRecoveryMain
                             if (val.diskIndex != m_srcDiskInfo.index)
                                 continue;
 
-                            if ((int)val.index != i)
+                            if (val.index != i)
                                 continue;
 
                             usedSize += val.size;
@@ -748,10 +738,8 @@ namespace SmartRecoveryMain
 
                 if (logicalDiskStr != "")
                 {
-                    foreach (var liVal in m_logicalDiskInfo)
+                    foreach (LogicalDiskInfo logicalInfo in m_logicalDiskInfo)
                     {
-                        LogicalDiskInfo logicalInfo = liVal;
-
                         if (logicalInfo.deviceID != logicalDiskStr)
                             continue;
 
@@ -824,10 +812,8 @@ namespace SmartRecoveryMain
 
                 if (logicalDiskStr != "")
                 {
-                    foreach (var var in m_logicalDiskInfo)
+                    foreach (LogicalDiskInfo logicalInfo in m_logicalDiskInfo)
                     {
-                        LogicalDiskInfo logicalInfo = var;
-
                         if (logicalInfo.deviceID != logicalDiskStr)
                             continue;
 
@@ -921,24 +907,20 @@ namespace SmartRecoveryMain
 
             UInt64 usedSpace = 0;
             String logicDisk = "";
-            LogicalDiskInfo currLogic;
 
             // srcPart lists one-based partition numbers separated by commas, e.g. partitions 0 and
             // 2 give "1,3". It is read later by backgroundApply_ProgressChanged.
             srcPart = "";
-            foreach (PartitionInfo var in m_partInfo)
+            foreach (PartitionInfo partInfo in m_partInfo)
             {
-                PartitionInfo partInfo = var;
-
                 if (partInfo.diskIndex != m_srcPartInfo.diskIndex)
                     continue;
 
                 logicDisk = Util.PartitionToLogicalDisk(string.Format("Disk #{0}, Partition #{1}", partInfo.diskIndex, partInfo.index));
                 if (logicDisk != "")
                 {
-                    foreach (var var2 in m_logicalDiskInfo)
+                    foreach (LogicalDiskInfo currLogic in m_logicalDiskInfo)
                     {
-                        currLogic = var2;
                         if (currLogic.deviceID != logicDisk)
                             continue;
                         if (comboBoxSource.SelectedIndex == 0)
@@ -998,7 +980,7 @@ namespace SmartRecoveryMain
             if (m_devicePartIndexList.ElementAt(comboBoxDestination.SelectedIndex) < 0)
             {
                 dstPartInfo = new PartitionInfo();
-                dstPartInfo.index = 0xFFFFFFFF;
+                dstPartInfo.index = uint.MaxValue;
                 freeSpace += (diskInfo.size);
                 bDstNeedFormat = true;
             }
@@ -1018,10 +1000,8 @@ namespace SmartRecoveryMain
                     logicDisk = Util.PartitionToLogicalDisk(string.Format("Disk #{0}, Partition #{1}", dstPartInfo.diskIndex, dstPartInfo.index));
                     if (logicDisk != "")
                     {
-                        foreach (var val in m_logicalDiskInfo)
+                        foreach (LogicalDiskInfo logicalInfo in m_logicalDiskInfo)
                         {
-                            LogicalDiskInfo logicalInfo = val;
-
                             if (logicalInfo.deviceID != logicDisk)
                                 continue;
 
@@ -1133,30 +1113,27 @@ namespace SmartRecoveryMain
 
                         }
 
-                        FormProcessBackup FormProcessBackup = new FormProcessBackup();
+                        FormProcessBackup formProcessBackup = new FormProcessBackup();
                         // The relative path resolves against the current working directory, not
                         // the program folder.
-                        FormProcessBackup.SetSourceFile("./ClonezillaFile.zip");
-                        FormProcessBackup.SetPartinfo(dstPartInfo);
-                        FormProcessBackup.SetDiskinfo(diskInfo);
+                        formProcessBackup.SetSourceFile("./" + QuerySetting.cloneZillaFileName);
+                        formProcessBackup.SetPartinfo(dstPartInfo);
+                        formProcessBackup.SetDiskinfo(diskInfo);
                         // when extracting compeleted , return here
-                        if (DialogResult.OK == FormProcessBackup.ShowDialog())
+                        if (DialogResult.OK == formProcessBackup.ShowDialog())
                         {
                             // get extracting HDD volume name
-                            dstDiskPath = FormProcessBackup.GetDiskVolume();
-                            FormProcessBackup.Dispose();
+                            dstDiskPath = formProcessBackup.GetDiskVolume();
+                            formProcessBackup.Dispose();
 
-                            int selectdiskinfo = 0;
-                            int comboBoxDestIndex = 0;
-
-                            selectdiskinfo = comboBoxDestination.SelectedIndex;
-                            comboBoxDestIndex = comboBoxSource.SelectedIndex;
+                            int destinationIndex = comboBoxDestination.SelectedIndex;
+                            int sourceIndex = comboBoxSource.SelectedIndex;
 
                             // The format changes the destination volume, so the lists are rebuilt
                             // and the previous selections put back by index.
                             UpdateDiskList();
-                            comboBoxSource.SelectedIndex = comboBoxDestIndex;
-                            comboBoxDestination.SelectedIndex = selectdiskinfo;
+                            comboBoxSource.SelectedIndex = sourceIndex;
+                            comboBoxDestination.SelectedIndex = destinationIndex;
                         }
                         else
                         {
