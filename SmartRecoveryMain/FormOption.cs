@@ -125,11 +125,11 @@ namespace SmartRecoveryMain
 
             // The relative path resolves against the current working directory, not the
             // executable's folder.
-            String[] mrs = Directory.GetFiles(Path.Combine(".", "LOC"), "*.resources");
+            String[] resourceFiles = Directory.GetFiles(Path.Combine(".", "LOC"), "*.resources");
 
             m_langList.Clear();
 
-            foreach (String mr in mrs)
+            foreach (String resourceFile in resourceFiles)
             {
                 // Only neutral culture names are matched, case-insensitively. "fr.resources" lists
                 // French, while a file for a specific culture such as "fr-FR.resources" is never
@@ -138,7 +138,7 @@ namespace SmartRecoveryMain
                 {
                     String str = Path.Combine(".", "LOC", String.Format("{0}.resources", ci.Name));
 
-                    if (str.ToLower() == mr.ToLower())
+                    if (str.ToLower() == resourceFile.ToLower())
                     {
                         comboBoxLanguage.Items.Add(ci.NativeName);
 

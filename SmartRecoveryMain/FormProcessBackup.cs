@@ -96,7 +96,7 @@ namespace SmartRecoveryMain
 		{
 
 			bool isfind = false;
-			char vcd = 'C';
+			char letter = 'C';
 
 			LinkedList<LogicalDiskInfo> infos = new LinkedList<LogicalDiskInfo>();
 			Util.GetLogicalInfo(ref infos);
@@ -105,11 +105,11 @@ namespace SmartRecoveryMain
 				isfind = false;
 				foreach (LogicalDiskInfo info in infos)
 				{
-					if (info.deviceID[0].ToString() == vcd.ToString())
+					if (info.deviceID[0].ToString() == letter.ToString())
 					{
 						// was returned, insert next candidate
 						isfind = true;
-						vcd++;
+						letter++;
 						break;
 					}
 				}
@@ -118,10 +118,10 @@ namespace SmartRecoveryMain
 			infos.Clear();
 			infos = null;
 
-			if (vcd > 'Z')
+			if (letter > 'Z')
 				return "";
 
-			return vcd.ToString();
+			return letter.ToString();
 		}
 
 		/// <summary>
@@ -272,8 +272,7 @@ namespace SmartRecoveryMain
 			}
 			else
 			{
-				String volume = "";
-				volume = Util.PartitionToLogicalDisk(string.Format("Disk #{0}, Partition #{1}", m_partinfo.diskIndex, m_partinfo.index));
+				String volume = Util.PartitionToLogicalDisk(string.Format("Disk #{0}, Partition #{1}", m_partinfo.diskIndex, m_partinfo.index));
 				if (volume != "")
 				{
 					targetPath = volume;
