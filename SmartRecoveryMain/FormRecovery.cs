@@ -1192,18 +1192,15 @@ namespace SmartRecoveryMain
                 }
                 else if (answer == System.Windows.Forms.DialogResult.Yes)
                 {
-                    String message1;
-                    String messageBoxCaption1;
+                    messageBoxCaption = StringResource.GetString("MsgCapQuestion");
+                    if (messageBoxCaption == null)
+                        messageBoxCaption = SmartRecoveryMain.Properties.Resources.MsgCapQuestion;
 
-                    messageBoxCaption1 = StringResource.GetString("MsgCapQuestion");
-                    if (messageBoxCaption1 == null)
-                        messageBoxCaption1 = SmartRecoveryMain.Properties.Resources.MsgCapQuestion;
-
-                    message1 = StringResource.GetString("MsgTxtRestartRequired");
-                    if (message1 == null)
-                        message1 = SmartRecoveryMain.Properties.Resources.MsgTxtRestartRequired;
+                    message = StringResource.GetString("MsgTxtRestartRequired");
+                    if (message == null)
+                        message = SmartRecoveryMain.Properties.Resources.MsgTxtRestartRequired;
                                         
-                    answer = MessageBox.Show(message1, messageBoxCaption1,
+                    answer = MessageBox.Show(message, messageBoxCaption,
                         MessageBoxButtons.OKCancel, MessageBoxIcon.Question);
 
                     if (answer == System.Windows.Forms.DialogResult.OK)
